@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data.SqlClient;
+
+namespace Melnora
+{
+    public class DataBaseClass
+    {
+        public DataBaseClass()
+        {
+        }
+        public bool DateToString(ref string Date)
+        {
+            bool OutPutIsTrue = true;
+            if (Date != "")
+            {
+                byte tmp = 0;
+                if (Date.Length < 6 || Date.Length > 10)
+                    OutPutIsTrue = false;
+                for (int i = 0; i < Date.Length; i++)
+                    if (Date[i] == '/')
+                        tmp++;
+                if (tmp != 2)
+                    OutPutIsTrue = false;
+                if (OutPutIsTrue)
+                {
+                    int k = 0;
+                    while (Date[k] != '/')
+                        k++;
+                    string year = Date.Substring(0, k);
+                    Date = Date.Remove(0, k += 1);
+                    k = 0;
+                    while (Date[k] != '/')
+                        k++;
+                    string month = Date.Substring(0, k);
+                    if (month.Length < 2)
+                        month = "0" + month;
+                    Date = Date.Remove(0, k += 1);
+                    string day = Date;
+                    if (day.Length < 2)
+                        day = "0" + day;
+                    if (year.Length == 2)
+                        if (Convert.ToInt16(year) > 40)
+                            year = "13" + year;
+                        else
+                            year = "14" + year;
+                    if (Convert.ToInt32(day) > 31 || Convert.ToInt32(month) > 12)
+                        OutPutIsTrue = false;
+                    Date = year + month + day;
+                }
+            }
+            return OutPutIsTrue;
+        }
+        public string CurrentDate()
+        {
+            int[] gdaysofmonth = { 31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31 };
+            int[] jdaysofmonth = { 31, 31, 31, 31, 31, 31, 30, 30, 30, 30, 30, 29 };
+            string[] MonthArray = { "", "Farvardin", "Ordibehesht", "Khordad", "Tir", "Mordad", "Shahrivar",
+                    "Mehr", "Aban", "Azar", "Dey", "Bahman", "Esfand" };
+
+            int jy, jm, jd;
+            int gy = DateTime.Today.Year;
+            int gm = DateTime.Today.Month;
+            int gd = DateTime.Today.Day;
+            int i;
+
+            int gy2 = gy - 1600;
+            int gm2 = gm - 1;
+            int gd2 = gd - 1;
+
+            int gDayNo = 365 * gy2 + (int)((gy2 + 3) / 4) - (int)((gy2 + 99) / 100) + (int)((gy2 + 399) / 400);
+
+            for (i = 0; i < gm2; ++i)
+                gDayNo += gdaysofmonth[i];
+            if (gm2 > 1 && ((gy2 % 4 == 0 && gy2 % 100 != 0) || (gy2 % 400 == 0)))
+                ++gDayNo;
+
+            gDayNo += gd2;
+
+            int jDayNo = gDayNo - 79;
+
+            int jNp = (int)((jDayNo / 12053));
+            jDayNo %= 12053;
+
+            jy = 979 + 33 * jNp + 4 * (int)(jDayNo / 1461);
+
+            jDayNo %= 1461;
+
+            if (jDayNo >= 366)
+            {
+                jy += (int)((jDayNo - 1) / 365);
+                jDayNo = (jDayNo - 1) % 365;
+            }
+
+            for (i = 0; i < 11 && jDayNo >= jdaysofmonth[i]; ++i)
+            {
+                jDayNo -= jdaysofmonth[i];
+            }
+            jm = i + 1;
+            jd = jDayNo + 1;
+
+            return (jy.ToString() + "/" + jm.ToString("00") + "/" + jd.ToString("00"));
+        }
+        public string stringToDate(string text)
+        {
+            string result = "";
+            if (text.Contains("/"))
+                return text;
+            else if (text.Length < 8)
+                return text;
+            else
+            {
+                result = text.Substring(6, 2);
+                result = result + "/" + text.Substring(4, 2);
+                result = result + "/" + text.Substring(0, 4);
+                return result;
+            }
+        }
+        public string stringToDateForGrid(string text)
+        {
+            string result = text.Substring(0, 4);
+            result = result + "/" + text.Substring(4, 2);
+            result = result + "/" + text.Substring(6, 2);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Web.UI;
+using System.Data.SqlClient;
+using System.Configuration;
+
+namespace Melnora
+{
+    public partial class Login : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!String.IsNullOrEmpty(Session["LoginUserID"].ToString()))
+            {
+                Response.Redirect("Report.aspx");
+            }
+            
+            TextBox2.Focus();
+        }
+        protected void Button1_Click(object sender, EventArgs e)
+        {
+            try {
+
+                SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+                myConnection.Open();
+                string MySQL = "";
+                int intReadAgain = 0;
+                MySQL = "select top 1 tblusers.id,tblusers.namefamily,tblusers.username,tblusers.password,tblusers.enableuser,tblusers.usergroup,tblusers.systemaccess,tblusers.areaaccess,tblusers.projectaccess,tblusers.loggeraccess" +
+                    ",tblsystems.name as SysName,tblsystems.extra as SysLog,tblprojects.city,tblprojects.name as SysProject,tblarea.name as AreaName" +
+                    " from tblusers,tblsystems,tblprojects,tblarea" +
+                    " where tblUsers.systemaccess = tblsystems.id and tblUsers.ProjectAccess = tblprojects.id and tblarea.id= tblusers.AreaAccess and tblusers.username =@username";
+                SqlDataReader myReader;
+                SqlCommand myCommand;
+                while (true)
+                {
+                    intReadAgain++;
+                    myCommand = new SqlCommand(MySQL, myConnection);
+                    myCommand.Parameters.AddWithValue("@username", TextBox2.Text.ToLower().Trim());
+                    myReader = myCommand.ExecuteReader();
+                    if (myReader.HasRows)
+                    {
+                        myReader.Read();
+                        if (myReader["enableuser"].ToString() == "1" || myReader["enableuser"].ToString().ToLower() == "true")
+                        {
+                            if (TextBox3.Text == myReader["password"].ToString())
+                            {
+                                Session["isSilo"] = myReader["SysLog"].ToString();
+                                Session["LoginSystem"] = myReader["SysName"].ToString();
+                                Session["LoginProject"] = myReader["SysProject"].ToString();
+                                Session["LoginArea"] = myReader["AreaName"].ToString();
+                                Session["AccessSystem"] = myReader["systemaccess"].ToString();
+                                Session["AccessArea"] = myReader["areaaccess"].ToString();
+                                Session["AccessProject"] = myReader["projectaccess"].ToString();
+                                Session["AccessLogger"] = myReader["loggeraccess"].ToString();
+                                Session["AddressArea"] = myReader["city"].ToString();
+                                Session["LoginUserName"] = myReader["namefamily"].ToString();
+                                Session["LoginUser"] = TextBox2.Text;
+                                Session["LoginUserID"] = myReader["id"].ToString();
+                                Session["UserIsManager"] = myReader["usergroup"].ToString().ToLower() == "manager" ? "Yes" : "No";
+                                Session["UserIsAdmin"] = myReader["usergroup"].ToString().ToLower() == "admin" ? "Yes" : "No";
+                                
+                                if (Session["isSilo"].ToString().ToLower() == "silo")
+                                    Response.Redirect("MonitorNew.aspx");
+                                else
+                                    Response.Redirect("Report.aspx");
+                            }
+                            else
+                            {
+                                Label1.Visible = true;
+                                Label1.Text = "نام کاربری یا رمز عبور اشتباه وارد شده است.";
+                            }
+                        }
+                        else
+                        {
+                            Label1.Visible = true;
+                            Label1.Text = "نام کاربری شما غیرفعال شده است. لطفا با مدیریت تماس بگیرید.";
+                        }
+                        break;
+                    }
+                    else
+                    {
+                        if (intReadAgain >= 2)
+                        {
+                            Label1.Visible = true;
+                            Label1.Text = "نام کاربری یا رمز عبور اشتباه وارد شده است.";
+                            break;
+                        }
+                        myReader.Close();
+                        MySQL = "select top 1 tblusers.id,tblusers.namefamily,tblusers.username,tblusers.password,tblusers.enableuser,tblusers.usergroup,tblusers.systemaccess,tblusers.areaaccess,tblusers.projectaccess,tblusers.loggeraccess" +
+                        ",tblsystems.name as SysName,tblsystems.extra as SysLog,tblprojects.city,tblprojects.name as SysProject,tblarea.name as AreaName" +
+                        " from tblusers,tblsystems,tblprojects,tblarea" +
+                        " where tblUsers.systemaccess = tblsystems.id and tblprojects.system=tblsystems.id and tblarea.system= tblsystems.id and tblusers.username =@username";
+                    }
+                }
+                myReader.Close();
+                myConnection.Close();
+            }
+            catch
+            {
+                Label1.Visible = true;
+                Label1.Text = "در حال حاضر امکان ورود به سیستم وجود ندارد، چند لحظه دیگر دوباره تلاش فرمایید.";
+            }
+        }
+        protected void TextBox2_TextChanged(object sender, EventArgs e)
+        {
+            Label1.Visible = false;
+        }
+    }
+}
