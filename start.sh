@@ -34,6 +34,7 @@ pids+=($!)
 
 mkdir -p "$tmp/nginx"
 cat > "$tmp/nginx.conf" <<CONF
+$([ "$(id -u)" = 0 ] && echo "user root;")
 daemon off;
 pid $tmp/nginx.pid;
 error_log $tmp/nginx/error.log;

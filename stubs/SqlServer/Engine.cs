@@ -85,6 +85,22 @@ class Engine
         }
     }
 
+    // SQL Server takes a bare name in ORDER BY for the select list's column of that name (tt.Date
+    // for Date); SQLite would look it up in every table of the FROM clause, so it is qualified here.
+    static string QualifyOrderBy(string s)
+    {
+        Match select = Regex.Match(s, @"^\s*select\s+(.*?)\s+from\s", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        Match order = Regex.Match(s, @"\border\s+by\s+([^()]*)$", RegexOptions.IgnoreCase);
+        if (!select.Success || !order.Success)
+            return s;
+        string terms = Regex.Replace(order.Groups[1].Value, @"(?<![\w.])(\w+)(?=\s*(,|$|\s+(asc|desc)))", m =>
+        {
+            Match column = Regex.Match(select.Groups[1].Value, @"(?:^|,)\s*(\w+)\." + m.Value + @"\s*(?:,|$)", RegexOptions.IgnoreCase);
+            return column.Success ? column.Groups[1].Value + "." + m.Value : m.Value;
+        }, RegexOptions.IgnoreCase);
+        return s.Substring(0, order.Groups[1].Index) + terms;
+    }
+
     // The T-SQL that Melnora uses and SQLite lacks, rewritten statement by statement. String
     // literals are set aside first, so that nothing inside them is touched.
     public static string Translate(string tsql)
@@ -110,6 +126,7 @@ class Engine
             Match top = Regex.Match(s, @"^\s*select\s+top\s+(\d+)\s", RegexOptions.IgnoreCase);
             if (top.Success)
                 s = "select " + s.Substring(top.Length) + " limit " + top.Groups[1].Value;
+            s = QualifyOrderBy(s);
             var create = Regex.Match(s, @"^\s*create\s+table\s+(\w+)", RegexOptions.IgnoreCase);
             if (create.Success)
             {

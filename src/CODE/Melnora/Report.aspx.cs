@@ -994,7 +994,7 @@ namespace Melnora
             C1LineChart1.Visible = false;
             C1LineChart2.Visible = false;
             GridView2.Visible = false;
-            Label1.Visible = false;
+            Label1.Text = "";
             LabelState1.Visible = false;
             CheckBoxList1.Visible = false;
             GridView2.DataSource = null;
