@@ -164,11 +164,11 @@ namespace Melnora
                 MyComm.Parameters.AddWithValue("@project", DropDownList3.SelectedValue.ToString());
                 MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedValue.ToString());
                 MyComm.Parameters.AddWithValue("@operator", Session["LoginUserID"].ToString());
-                MyComm.Parameters.AddWithValue("@savedate", txtState.Text);
-                MyComm.Parameters.AddWithValue("@tempmin", txtMaxTemp.Text);
-                MyComm.Parameters.AddWithValue("@tempmax", txtMinTemp.Text);
-                MyComm.Parameters.AddWithValue("@dampmin", txtMaxDamp.Text);
-                MyComm.Parameters.AddWithValue("@dampmax", txtMinDamp.Text);
+                MyComm.Parameters.AddWithValue("@savedate", txtSaveDate.Text);
+                MyComm.Parameters.AddWithValue("@tempmin", txtMinTemp.Text);
+                MyComm.Parameters.AddWithValue("@tempmax", txtMaxTemp.Text);
+                MyComm.Parameters.AddWithValue("@dampmin", txtMinDamp.Text);
+                MyComm.Parameters.AddWithValue("@dampmax", txtMaxDamp.Text);
                 MyComm.ExecuteNonQuery();
                 lblState.Text = "دستگاه با کد " + txtCode.Text + " ثبت شد";
                 txtCode.Text = txtMaxDamp.Text = txtMaxTemp.Text = txtMinTemp.Text = txtMinDamp.Text = "";
