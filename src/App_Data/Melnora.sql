@@ -11,7 +11,7 @@ CREATE TABLE tbllogs (LocalDate nvarchar(30), Date nvarchar(8), Time nvarchar(8)
 CREATE TABLE tblsilomonitor (id int IDENTITY(1,1) PRIMARY KEY, code nvarchar(50), name nvarchar(100), area int, extra nvarchar(200), siloHeight float, siloWidth float,
     roofheight float, groundheight float, bodyHeight float, density float, material nvarchar(100));
 CREATE TABLE tblsilolevel (id int IDENTITY(1,1) PRIMARY KEY, code nvarchar(50), totalvolume float, totalweight float, extra nvarchar(50), status nvarchar(50), meansens float,
-    sensor1signal float, sensor2signal float, savedate nvarchar(10), savetime nvarchar(8));
+    sensor1signal int, sensor2signal int, savedate nvarchar(10), savetime nvarchar(8));
 CREATE TABLE tblsilo (status nvarchar(10), extra nvarchar(10), started nvarchar(30), LastDate nvarchar(10), LastTime nvarchar(10));
 CREATE TABLE tblcommands (id int IDENTITY(1,1) PRIMARY KEY, ishex nvarchar(1), command nvarchar(200), active nvarchar(1));
 CREATE INDEX ix_tbllogs_date_time ON tbllogs (Date, Time);

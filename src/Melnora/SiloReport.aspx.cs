@@ -274,7 +274,7 @@ namespace Melnora
 			string myCode = "LS01";
 			myCode = ReturnCode(drpSiloSelect.SelectedValue);
 			MakeCharts("select totalvolume,totalweight,extra from tblsilolevel where savedate >=@fromDate and savedate <=@toDate and code = @code order by id", fromDate, toDate, myCode);
-            MakeReport("select tblSiloMonitor.name, tblSiloLevel.code,tblSiloLevel.totalvolume,tblSiloLevel.totalweight,tblSiloLevel.SaveDate,tblSiloLevel.SaveTime from tblSiloLevel,tblSiloMonitor where tblSiloLevel.Code = tblSiloMonitor.Code and savedate >=@fromDate and savedate <=@toDate and tblSiloLevel.code = @code order by savedate,savetime,tblSiloLevel.id desc", fromDate, toDate, myCode);
+            MakeReport("select tblSiloMonitor.name, tblSiloLevel.code,tblSiloLevel.totalweight,tblSiloLevel.SaveDate,tblSiloLevel.SaveTime from tblSiloLevel,tblSiloMonitor where tblSiloLevel.Code = tblSiloMonitor.Code and savedate >=@fromDate and savedate <=@toDate and tblSiloLevel.code = @code order by savedate,savetime,tblSiloLevel.id desc", fromDate, toDate, myCode);
 			Button4.Visible = true;
 			Button5.Visible = true;
 			Button6.Visible = true;
