@@ -1,4 +1,4 @@
-<%@ Page Title="انتقال کارت حافظه" Language="C#" MasterPageFile="~/MonitorPanel.Master" AutoEventWireup="true" Inherits="Melnora.Offline" %>
+<%@ Page Title="انتقال کارت حافظه" Language="C#" MasterPageFile="~/MonitorPanel.Master" AutoEventWireup="true" Inherits="Melnora.Offline" EnableEventValidation="false" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolderMonitor" runat="server">
     <div>
         <asp:RadioButton ID="RadioButton1" runat="server" GroupName="Source" Text="درایو کارت حافظه" AutoPostBack="true" OnCheckedChanged="Radio1_Checked" />
