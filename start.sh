@@ -28,7 +28,7 @@ mkdir -p "$(dirname "$db")"
 dotnet "$here/stubs/SqlServer/bin/out/SqlServer.dll" "$db" --port "$sql_port" --schema "$here/src/App_Data/Melnora.sql" &
 pids+=($!)
 
-export MONO_IOMAP=all HOME="${HOME:-$tmp}"
+export HOME="${HOME:-$tmp}"
 fastcgi-mono-server4 /applications=/:"$here/src" /socket=tcp:127.0.0.1:"$fastcgi_port" /printlog=false &
 pids+=($!)
 

@@ -251,12 +251,12 @@ public class Browser
     public string ValueOf(string id) => Form().GetValueOrDefault(Name(id));
 
     public List<string> Options(string id) =>
-        Regex.Matches(Regex.Match(Html, "<select[^>]*id=\"[^\"]*_" + id + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value, "<option[^>]*>([^<]*)<")
+        Regex.Matches(Regex.Match(Html, "<select[^>]*id=\"(?:[^\"]*_)?" + id + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value, "<option[^>]*>([^<]*)<")
             .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToList();
 
     // Rows of the table with this ID, each a list of its cells' text.
     public List<List<string>> Grid(string id) =>
-        Regex.Matches(Regex.Match(Html, "<table[^>]*id=\"[^\"]*_" + id + "\"[^>]*>(.*?)</table>", RegexOptions.Singleline).Groups[1].Value, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline)
+        Regex.Matches(Regex.Match(Html, "<table[^>]*id=\"(?:[^\"]*_)?" + id + "\"[^>]*>(.*?)</table>", RegexOptions.Singleline).Groups[1].Value, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline)
             .Select(row => Regex.Matches(row.Groups[1].Value, "<t[hd][^>]*>(.*?)</t[hd]>", RegexOptions.Singleline)
                 .Select(c => WebUtility.HtmlDecode(Regex.Replace(c.Groups[1].Value, "<[^>]+>", "")).Trim()).ToList())
             .ToList();
