@@ -75,7 +75,7 @@ namespace C1.Web.Wijmo.Controls.C1Chart
             Func<double, string> f = v => v.ToString("0.##", CultureInfo.InvariantCulture);
             Func<double, double> yPos = v => top + (max - v) * (h - top - bottom) / (max - min);
             var svg = new System.Text.StringBuilder();
-            svg.Append("<svg xmlns='http://www.w3.org/2000/svg' width='" + f(w) + "' height='" + f(h) + "'>");
+            svg.Append("<svg xmlns='http://www.w3.org/2000/svg' direction='ltr' width='" + f(w) + "' height='" + f(h) + "'>");
             svg.Append("<line x1='" + f(left) + "' y1='" + f(h - bottom) + "' x2='" + f(w - right) + "' y2='" + f(h - bottom) + "' stroke='black'/>");
             svg.Append("<line x1='" + f(left) + "' y1='" + f(top) + "' x2='" + f(left) + "' y2='" + f(h - bottom) + "' stroke='black'/>");
             svg.Append("<text x='2' y='" + f(top + 10) + "' font-size='10'>" + f(max) + "</text>");
