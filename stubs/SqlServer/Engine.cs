@@ -1,6 +1,5 @@
 // Part of the SQL Server stand-in: turns the T-SQL that Melnora sends into SQLite's dialect and runs it.
 using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
