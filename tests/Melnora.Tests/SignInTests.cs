@@ -36,6 +36,16 @@ public class SignInTests
     }
 
     [Fact]
+    public void SignedInPagesLinkToEverySection()
+    {
+        var b = new Browser(site).Login("admin");
+        foreach (var page in new[] { "Report.aspx", "QuickReport.aspx", "Graph.aspx", "Monitor.aspx", "SiloMonitor.aspx", "ReportNew.aspx", "Admin.aspx", "About.aspx" })
+            Assert.Contains($"<a href=\"{page}\">", b.Html);
+        Assert.Equal("Monitor.aspx", b.Get("Monitor.aspx").Page);
+        Assert.Contains("<a href=\"Admin.aspx\">", b.Html);
+    }
+
+    [Fact]
     public void SiloSystemUserGoesToMonitorNew()
     {
         Assert.Equal("MonitorNew.aspx", new Browser(site).Login("silo").Page);
