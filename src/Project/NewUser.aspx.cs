@@ -12,7 +12,7 @@ namespace Melnora
         {
             if (string.IsNullOrEmpty(Convert.ToString(Session["LoginUserID"])))
                 Response.Redirect("Login.aspx");
-            else if (!Page.IsPostBack)
+            else if (!Page.IsPostBack || Session["UserIsManager"].ToString() != "Yes")
             {
                 if (Session["UserIsManager"].ToString() == "Yes")
                 {
@@ -216,22 +216,24 @@ namespace Melnora
             try
             {
                 string MyStr = "insert into tblusers(username,password,usergroup,namefamily,telephone,systemaccess,projectaccess,areaaccess,loggeraccess,enableuser,statement) values(@user,@pass,@group,@name,@tel,@system,@project,@area,@logger,1,@state)";
-                System.Data.SqlClient.SqlConnection MyConn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
-                MyConn.Open();
-                System.Data.SqlClient.SqlCommand MyComm = new System.Data.SqlClient.SqlCommand(MyStr, MyConn);
-                MyComm.Parameters.AddWithValue("@user", txtUser.Text);
-                MyComm.Parameters.AddWithValue("@pass", txtPass.Text);
-                MyComm.Parameters.AddWithValue("@group", drpGroup.SelectedItem.ToString());
-                MyComm.Parameters.AddWithValue("@name", txtName.Text);
-                MyComm.Parameters.AddWithValue("@tel", txtTel.Text);
-                MyComm.Parameters.AddWithValue("@system", Session["AccessSystem"].ToString());
-                MyComm.Parameters.AddWithValue("@project", DropDownList3.SelectedIndex == 0 ? "All" : DropDownList3.SelectedValue);
-                MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedIndex == 0 ? "All" : DropDownList2.SelectedValue);
-                MyComm.Parameters.AddWithValue("@logger", DropDownList1.SelectedIndex == 0 ? "All" : DropDownList1.SelectedItem.ToString());
-                MyComm.Parameters.AddWithValue("@state", txtState.Text);
-                MyComm.ExecuteNonQuery();
-                lblError.Text = "کاربر جدید به نام " + txtName.Text + " در سیستم ثبت شد";
-                txtName.Text = txtTel.Text = txtUser.Text = txtPass.Text = txtState.Text = "";
+                using (System.Data.SqlClient.SqlConnection MyConn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+                {
+                    MyConn.Open();
+                    System.Data.SqlClient.SqlCommand MyComm = new System.Data.SqlClient.SqlCommand(MyStr, MyConn);
+                    MyComm.Parameters.AddWithValue("@user", txtUser.Text);
+                    MyComm.Parameters.AddWithValue("@pass", new DataBaseClass().HashPassword(txtPass.Text));
+                    MyComm.Parameters.AddWithValue("@group", drpGroup.SelectedItem.ToString());
+                    MyComm.Parameters.AddWithValue("@name", txtName.Text);
+                    MyComm.Parameters.AddWithValue("@tel", txtTel.Text);
+                    MyComm.Parameters.AddWithValue("@system", Session["AccessSystem"].ToString());
+                    MyComm.Parameters.AddWithValue("@project", DropDownList3.SelectedIndex == 0 ? "All" : DropDownList3.SelectedValue);
+                    MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedIndex == 0 ? "All" : DropDownList2.SelectedValue);
+                    MyComm.Parameters.AddWithValue("@logger", DropDownList1.SelectedIndex == 0 ? "All" : DropDownList1.SelectedItem.ToString());
+                    MyComm.Parameters.AddWithValue("@state", txtState.Text);
+                    MyComm.ExecuteNonQuery();
+                    lblError.Text = "کاربر جدید به نام " + txtName.Text + " در سیستم ثبت شد";
+                    txtName.Text = txtTel.Text = txtUser.Text = txtPass.Text = txtState.Text = "";
+                }
             }
             catch (Exception Err)
             {

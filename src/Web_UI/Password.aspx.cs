@@ -28,7 +28,7 @@ namespace Melnora
             string oldpasshash = commandd.ExecuteScalar().ToString();
             connection.Close();
 
-            if (TextBox1.Text == oldpasshash)
+            if (new DataBaseClass().CheckPassword(TextBox1.Text, oldpasshash, Session["LoginUserID"].ToString()))
             {
                 if (TextBox3.Text == TextBox2.Text)
                 {
@@ -36,7 +36,7 @@ namespace Melnora
 
                     connection.Open();
                     commandd = new SqlCommand(query, connection);
-                    commandd.Parameters.AddWithValue("@password", TextBox2.Text);
+                    commandd.Parameters.AddWithValue("@password", new DataBaseClass().HashPassword(TextBox2.Text));
                     commandd.Parameters.AddWithValue("@id", Session["LoginUserID"].ToString());
                     commandd.ExecuteNonQuery();
                     connection.Close();

@@ -98,6 +98,7 @@ public class AdminTests
         {
             Assert.Equal("کاربر جدید به نام نام " + user + " در سیستم ثبت شد", NewUser(group).Post(Person(user), "Button1").Of("lblError"));
             Assert.Equal(group, site.Scalar($"select usergroup from tblusers where username = '{user}'"));
+            Assert.StartsWith("pbkdf2$", (string)site.Scalar($"select password from tblusers where username = '{user}'"));
         }
         var b = NewUser("ProjectUser").Post(new() { ["DropDownList3"] = "2" }, target: "DropDownList3");
         Assert.Contains("ثبت شد", b.Post(Person("p1"), "Button1").Of("lblError"));

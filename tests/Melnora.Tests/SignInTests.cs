@@ -9,6 +9,8 @@ public class SignInTests
     readonly Site site;
     public SignInTests(Site site) { this.site = site; }
 
+    string Stored(string user) => (string)site.Scalar($"select password from tblusers where username = '{user}'");
+
     [Theory]
     [InlineData("Login.aspx")]
     [InlineData("")]
@@ -64,9 +66,11 @@ public class SignInTests
     [Fact]
     public void DefaultPageLogsInTheSameWay()
     {
+        site.User("dflt", "Manager", "1", "All", "All");
         var b = new Browser(site).Get("Default.aspx");
-        b.Post(new() { ["TextBox2"] = "silo", ["TextBox3"] = "silo" }, "Button1");
+        b.Post(new() { ["TextBox2"] = "dflt", ["TextBox3"] = "dflt" }, "Button1");
         Assert.Equal("Report.aspx", b.Page);
+        Assert.StartsWith("pbkdf2$", Stored("dflt"));
         b = new Browser(site).Get("Default.aspx").Post(new() { ["TextBox2"] = "admin", ["TextBox3"] = "x" }, "Button1");
         Assert.Equal(WrongCredentials, b.Of("Label1"));
     }
@@ -86,12 +90,16 @@ public class SignInTests
     {
         site.User("pass", "Manager", "1", "All", "All");
         var b = new Browser(site).Login("pass").Get("Password.aspx");
+        string kept = Stored("pass");
+        Assert.StartsWith("pbkdf2$", kept);
         b.Post(new() { ["TextBox1"] = "wrong", ["TextBox2"] = "n1", ["TextBox3"] = "n1" }, "Button1");
         Assert.Equal("رمز عبور وارد شده صحیح نیست. لطفا رمز عبور را دوباره وارد کنید.", b.Of("lblError"));
         b.Post(new() { ["TextBox1"] = "pass", ["TextBox2"] = "n1", ["TextBox3"] = "n2" }, "Button1");
         Assert.Equal("رمز عبور وارد شده و تکرار آن یکسان نیست. لطفا رمز عبور را دوباره وارد کنید.", b.Of("lblError"));
         b.Post(new() { ["TextBox1"] = "pass", ["TextBox2"] = "n1", ["TextBox3"] = "n1" }, "Button1");
         Assert.Equal("رمز عبور شما با موفقیت ثبت شد.", b.Of("lblError"));
+        Assert.StartsWith("pbkdf2$", Stored("pass"));
+        Assert.NotEqual(kept, Stored("pass"));
         Assert.Equal("Login.aspx", new Browser(site).Login("pass", "pass").Page);
         Assert.Equal("Report.aspx", new Browser(site).Login("pass", "n1").Page);
     }

@@ -90,6 +90,11 @@ namespace Melnora
                         MySQL = "select * from tbllogger where project = @value";
                     }
                 }
+                else
+                {
+                    MyValue = Session["AccessArea"].ToString();
+                    MySQL = "select * from tbllogger where area = @value";
+                }
             }
             using (SqlConnection myConnection2 = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {
@@ -108,7 +113,11 @@ namespace Melnora
                             GridView1.DataSource = DV;
                             GridView1.DataBind();
                         }
-                        catch {}
+                        catch
+                        {
+                            GridView1.EmptyDataText = "امکان مشاهده فهرست دستگاه ها وجود ندارد";
+                            GridView1.DataBind();
+                        }
                     }
                 }
             }

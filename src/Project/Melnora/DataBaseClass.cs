@@ -102,6 +102,36 @@ namespace Melnora
 
             return (jy.ToString() + "/" + jm.ToString("00") + "/" + jd.ToString("00"));
         }
+        // Passwords are kept as salted PBKDF2 hashes: "pbkdf2$" + salt + "$" + hash, in base64 (48 characters).
+        public string HashPassword(string Password)
+        {
+            byte[] salt = new byte[8];
+            using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
+                random.GetBytes(salt);
+            using (var pbkdf2 = new System.Security.Cryptography.Rfc2898DeriveBytes(Password, salt, 10000))
+                return "pbkdf2$" + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(pbkdf2.GetBytes(20));
+        }
+        // A password still kept as plain text is compared as it is, and on a match replaced by its hash.
+        public bool CheckPassword(string Password, string Stored, string UserID)
+        {
+            string[] parts = Stored.Split('$');
+            if (parts.Length != 3 || parts[0] != "pbkdf2")
+            {
+                if (Password != Stored)
+                    return false;
+                using (SqlConnection conn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+                {
+                    conn.Open();
+                    SqlCommand cmd = new SqlCommand("update tblusers set password=@password where id = @id", conn);
+                    cmd.Parameters.AddWithValue("@password", HashPassword(Password));
+                    cmd.Parameters.AddWithValue("@id", UserID);
+                    cmd.ExecuteNonQuery();
+                }
+                return true;
+            }
+            using (var pbkdf2 = new System.Security.Cryptography.Rfc2898DeriveBytes(Password, Convert.FromBase64String(parts[1]), 10000))
+                return Convert.ToBase64String(pbkdf2.GetBytes(20)) == parts[2];
+        }
         public string stringToDate(string text)
         {
             string result = "";

@@ -20,79 +20,81 @@ namespace Melnora
         {
             try {
 
-                SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
-                myConnection.Open();
-                string MySQL = "";
-                int intReadAgain = 0;
-                MySQL = "select top 1 tblusers.id,tblusers.namefamily,tblusers.username,tblusers.password,tblusers.enableuser,tblusers.usergroup,tblusers.systemaccess,tblusers.areaaccess,tblusers.projectaccess,tblusers.loggeraccess" +
-                    ",tblsystems.name as SysName,tblsystems.extra as SysLog,tblprojects.city,tblprojects.name as SysProject,tblarea.name as AreaName" +
-                    " from tblusers,tblsystems,tblprojects,tblarea" +
-                    " where tblUsers.systemaccess = tblsystems.id and tblUsers.ProjectAccess = tblprojects.id and tblarea.id= tblusers.AreaAccess and tblusers.username =@username";
-                SqlDataReader myReader;
-                SqlCommand myCommand;
-                while (true)
+                using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                 {
-                    intReadAgain++;
-                    myCommand = new SqlCommand(MySQL, myConnection);
-                    myCommand.Parameters.AddWithValue("@username", TextBox2.Text.ToLower().Trim());
-                    myReader = myCommand.ExecuteReader();
-                    if (myReader.HasRows)
+                    myConnection.Open();
+                    string MySQL = "";
+                    int intReadAgain = 0;
+                    MySQL = "select top 1 tblusers.id,tblusers.namefamily,tblusers.username,tblusers.password,tblusers.enableuser,tblusers.usergroup,tblusers.systemaccess,tblusers.areaaccess,tblusers.projectaccess,tblusers.loggeraccess" +
+                        ",tblsystems.name as SysName,tblsystems.extra as SysLog,tblprojects.city,tblprojects.name as SysProject,tblarea.name as AreaName" +
+                        " from tblusers,tblsystems,tblprojects,tblarea" +
+                        " where tblUsers.systemaccess = tblsystems.id and tblUsers.ProjectAccess = tblprojects.id and tblarea.id= tblusers.AreaAccess and tblusers.username =@username";
+                    SqlDataReader myReader;
+                    SqlCommand myCommand;
+                    while (true)
                     {
-                        myReader.Read();
-                        if (myReader["enableuser"].ToString() == "1" || myReader["enableuser"].ToString().ToLower() == "true")
+                        intReadAgain++;
+                        myCommand = new SqlCommand(MySQL, myConnection);
+                        myCommand.Parameters.AddWithValue("@username", TextBox2.Text.ToLower().Trim());
+                        myReader = myCommand.ExecuteReader();
+                        if (myReader.HasRows)
                         {
-                            if (TextBox3.Text == myReader["password"].ToString())
+                            myReader.Read();
+                            if (myReader["enableuser"].ToString() == "1" || myReader["enableuser"].ToString().ToLower() == "true")
                             {
-                                Session["isSilo"] = myReader["SysLog"].ToString();
-                                Session["LoginSystem"] = myReader["SysName"].ToString();
-                                Session["LoginProject"] = myReader["SysProject"].ToString();
-                                Session["LoginArea"] = myReader["AreaName"].ToString();
-                                Session["AccessSystem"] = myReader["systemaccess"].ToString();
-                                Session["AccessArea"] = myReader["areaaccess"].ToString();
-                                Session["AccessProject"] = myReader["projectaccess"].ToString();
-                                Session["AccessLogger"] = myReader["loggeraccess"].ToString();
-                                Session["AddressArea"] = myReader["city"].ToString();
-                                Session["LoginUserName"] = myReader["namefamily"].ToString();
-                                Session["LoginUser"] = TextBox2.Text;
-                                Session["LoginUserID"] = myReader["id"].ToString();
-                                Session["UserIsManager"] = myReader["usergroup"].ToString().ToLower() == "manager" ? "Yes" : "No";
-                                Session["UserIsAdmin"] = myReader["usergroup"].ToString().ToLower() == "admin" ? "Yes" : "No";
+                                if (new DataBaseClass().CheckPassword(TextBox3.Text, myReader["password"].ToString(), myReader["id"].ToString()))
+                                {
+                                    Session["isSilo"] = myReader["SysLog"].ToString();
+                                    Session["LoginSystem"] = myReader["SysName"].ToString();
+                                    Session["LoginProject"] = myReader["SysProject"].ToString();
+                                    Session["LoginArea"] = myReader["AreaName"].ToString();
+                                    Session["AccessSystem"] = myReader["systemaccess"].ToString();
+                                    Session["AccessArea"] = myReader["areaaccess"].ToString();
+                                    Session["AccessProject"] = myReader["projectaccess"].ToString();
+                                    Session["AccessLogger"] = myReader["loggeraccess"].ToString();
+                                    Session["AddressArea"] = myReader["city"].ToString();
+                                    Session["LoginUserName"] = myReader["namefamily"].ToString();
+                                    Session["LoginUser"] = TextBox2.Text;
+                                    Session["LoginUserID"] = myReader["id"].ToString();
+                                    Session["UserIsManager"] = myReader["usergroup"].ToString().ToLower() == "manager" ? "Yes" : "No";
+                                    Session["UserIsAdmin"] = myReader["usergroup"].ToString().ToLower() == "admin" ? "Yes" : "No";
                                 
-                                if (Session["isSilo"].ToString().ToLower() == "silo")
-                                    Response.Redirect("MonitorNew.aspx");
+                                    if (Session["isSilo"].ToString().ToLower() == "silo")
+                                        Response.Redirect("MonitorNew.aspx");
+                                    else
+                                        Response.Redirect("Report.aspx");
+                                }
                                 else
-                                    Response.Redirect("Report.aspx");
+                                {
+                                    Label1.Visible = true;
+                                    Label1.Text = "نام کاربری یا رمز عبور اشتباه وارد شده است.";
+                                }
                             }
                             else
                             {
                                 Label1.Visible = true;
-                                Label1.Text = "نام کاربری یا رمز عبور اشتباه وارد شده است.";
+                                Label1.Text = "نام کاربری شما غیرفعال شده است. لطفا با مدیریت تماس بگیرید.";
                             }
+                            break;
                         }
                         else
                         {
-                            Label1.Visible = true;
-                            Label1.Text = "نام کاربری شما غیرفعال شده است. لطفا با مدیریت تماس بگیرید.";
+                            if (intReadAgain >= 2)
+                            {
+                                Label1.Visible = true;
+                                Label1.Text = "نام کاربری یا رمز عبور اشتباه وارد شده است.";
+                                break;
+                            }
+                            myReader.Close();
+                            MySQL = "select top 1 tblusers.id,tblusers.namefamily,tblusers.username,tblusers.password,tblusers.enableuser,tblusers.usergroup,tblusers.systemaccess,tblusers.areaaccess,tblusers.projectaccess,tblusers.loggeraccess" +
+                            ",tblsystems.name as SysName,tblsystems.extra as SysLog,tblprojects.city,tblprojects.name as SysProject,tblarea.name as AreaName" +
+                            " from tblusers,tblsystems,tblprojects,tblarea" +
+                            " where tblUsers.systemaccess = tblsystems.id and tblprojects.system=tblsystems.id and tblarea.system= tblsystems.id and tblusers.username =@username";
                         }
-                        break;
                     }
-                    else
-                    {
-                        if (intReadAgain >= 2)
-                        {
-                            Label1.Visible = true;
-                            Label1.Text = "نام کاربری یا رمز عبور اشتباه وارد شده است.";
-                            break;
-                        }
-                        myReader.Close();
-                        MySQL = "select top 1 tblusers.id,tblusers.namefamily,tblusers.username,tblusers.password,tblusers.enableuser,tblusers.usergroup,tblusers.systemaccess,tblusers.areaaccess,tblusers.projectaccess,tblusers.loggeraccess" +
-                        ",tblsystems.name as SysName,tblsystems.extra as SysLog,tblprojects.city,tblprojects.name as SysProject,tblarea.name as AreaName" +
-                        " from tblusers,tblsystems,tblprojects,tblarea" +
-                        " where tblUsers.systemaccess = tblsystems.id and tblprojects.system=tblsystems.id and tblarea.system= tblsystems.id and tblusers.username =@username";
-                    }
+                    myReader.Close();
+                    myConnection.Close();
                 }
-                myReader.Close();
-                myConnection.Close();
             }
             catch
             {
