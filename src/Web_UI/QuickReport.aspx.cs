@@ -94,8 +94,8 @@ namespace Melnora
                     using (SqlCommand comand = new SqlCommand(query, conn))
                     {
                         comand.Parameters.AddWithValue("@todate", todate);
-                        comand.Parameters.AddWithValue("@fromtime", fromtime + "%");
-                        comand.Parameters.AddWithValue("@totime", totime + "%");
+                        comand.Parameters.AddWithValue("@fromtime", fromtime);
+                        comand.Parameters.AddWithValue("@totime", totime);
                         using (SqlDataAdapter da = new SqlDataAdapter(comand))
                         {
                             try
@@ -119,10 +119,10 @@ namespace Melnora
             }
             else
             {
-                query = "SELECT tbllogger.code, tblArea.name as area,tblProjects.name as project, MIN(s.tempmin) as TempMin, MAX(s.tempmax) as TempMax , Left(AVG(s.temp),4) as Temp, MIN(s.dampmin) as DampMin, MAX(s.dampMax) as dampMax, Left(AVG(s.Damp),4) as Damp from ( ";
-                query += "select code, min(temp) as TempMin,Max(temp) as TempMax,avg(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,AVG(damp) as Damp from tblLogs  where date = @fromdate and time >= @fromtime group by code ";
-                query += "union select code, min(temp) as TempMin,Max(temp) as TempMax,avg(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,AVG(damp) as Damp from tblLogs  where date > @fromdate and DATE< @todate group by code ";
-                query += "union select code, min(temp) as TempMin,Max(temp) as TempMax,avg(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,AVG(damp) as Damp from tblLogs  where date = @todate and time <= @totime group by code )s , tbllogger,tblArea,tblProjects ";
+                query = "SELECT tbllogger.code, tblArea.name as area,tblProjects.name as project, MIN(s.tempmin) as TempMin, MAX(s.tempmax) as TempMax , Left(SUM(s.temp)/SUM(s.N),4) as Temp, MIN(s.dampmin) as DampMin, MAX(s.dampMax) as dampMax, Left(SUM(s.Damp)/SUM(s.N),4) as Damp from ( ";
+                query += "select code, min(temp) as TempMin,Max(temp) as TempMax,sum(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,sum(damp) as Damp,count(*) as N from tblLogs  where date = @fromdate and time >= @fromtime group by code ";
+                query += "union all select code, min(temp) as TempMin,Max(temp) as TempMax,sum(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,sum(damp) as Damp,count(*) as N from tblLogs  where date > @fromdate and DATE< @todate group by code ";
+                query += "union all select code, min(temp) as TempMin,Max(temp) as TempMax,sum(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,sum(damp) as Damp,count(*) as N from tblLogs  where date = @todate and time <= @totime group by code )s , tbllogger,tblArea,tblProjects ";
                 query += "where tblLogger.Code = s.code and tbllogger.area = tblarea.id and tbllogger.project = tblprojects.id group by tbllogger.code,tblArea.name,tblProjects.name";
 
                 using (SqlConnection conn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))

@@ -64,6 +64,22 @@ public class ReportTests
         var means = b.Grid("GridViewMean");
         Assert.Equal(new[] { "سالن یک", Site.Compact(DateTime.Now), "20", "24", "22", "50", "60", "55" }, means[1]);
         Assert.Empty(b.Grid("GridView2"));
+        b = ReportFor("1").Post(new() { ["txtFromDate"] = Site.Jalali(DateTime.Now.AddDays(-1)), ["txtFromTime"] = "09:00", ["txtToTime"] = "10:00" }, "Button1");
+        Assert.Equal("20.3", b.Grid("GridQuickReport")[1][5]);
+    }
+
+    [Fact]
+    public void UsersHeldToAProjectOrAnAreaReportOnTheirOwnLoggers()
+    {
+        site.Logger("L3", 1, 1, 3);
+        site.Log("L3", DateTime.Now.AddDays(-10), "09:00", 40, 90);
+        site.User("area1", "AreaUser", "1", "1", "1");
+        var fields = Range(DateTime.Now.AddDays(-10), "chkGraphTwo", "on");
+        var b = new Browser(site).Login("area1").Post(fields, "Button1");
+        Assert.Contains("تعداد کل دیتالاگرها: 2", b.Html);
+        Assert.Equal(new[] { "تاریخ", "ساعت", "L1.T", "L1.H", "L2.T", "L2.H" }, b.Grid("GridView2")[0]);
+        b = new Browser(site).Login("west").Post(fields, "Button1");
+        Assert.Equal(new[] { "L9" }, b.Grid("GridQuickReport").Skip(1).Select(r => r[0]));
     }
 
     [Fact]
@@ -129,6 +145,15 @@ public class ReportTests
         Assert.Contains("Temperature/Humidity Report", text);
         Assert.Contains("09:55", text);
         Assert.Contains(Site.Compact(DateTime.Now), text);
+
+        site.Logger("PDF1", 1, 2, 2);
+        site.Sql("with recursive m(n) as (select 0 union all select n + 1 from m where n < 239) " +
+            "insert into tbllogs select 'x', '14000101', printf('%02d:%02d', n / 60, n % 60), 'PDF1', 20, 50 from m");
+        b = ReportFor("2").Post(new() { ["txtFromDate"] = "1400/01/01", ["txtToDate"] = "1400/01/01", ["txtToTime"] = "23:59", ["chkGraphTwo"] = "on" }, "Button1");
+        File.WriteAllBytes(file, b.Post(button: "Button3").Body);
+        int RowsOnPage(int page) => System.Text.RegularExpressions.Regex.Matches(
+            Process.Start(new ProcessStartInfo("pdftotext", $"-f {page} -l {page} {file} -") { RedirectStandardOutput = true }).StandardOutput.ReadToEnd(), @"\d\d:\d\d").Count;
+        Assert.Equal(RowsOnPage(2), RowsOnPage(3));
     }
 
     [Fact]
@@ -144,6 +169,10 @@ public class ReportTests
         b.Post(new() { ["txtFromDate"] = "1499/01/01", ["txtToDate"] = "1499/01/02" }, "Button1");
         Assert.Equal(Site.Today, b.ValueOf("txtFromDate"));
         Assert.Equal(Site.Today, b.ValueOf("txtToDate"));
+        b.Post(new() { ["txtFromTime"] = "10:00", ["txtToTime"] = "10:00" }, "Button1");
+        Assert.Contains(b.Grid("GridView1"), r => r[0] == "L1");
+        b.Post(new() { ["txtFromDate"] = Site.Jalali(DateTime.Now.AddDays(-1)), ["txtFromTime"] = "09:00", ["txtToTime"] = "10:00" }, "Button1");
+        Assert.Equal("20.3", b.Grid("GridView1").First(r => r[0] == "L1")[5]);
     }
 
     [Fact]

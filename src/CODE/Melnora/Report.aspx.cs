@@ -113,7 +113,7 @@ namespace Melnora
                 using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                 {
                     string strsql = "";
-                    if (DropDownList2.SelectedIndex == 0)
+                    if (DropDownList2.SelectedValue == "0")
                     {
                         strsql = "select tblarea.name,tbllogs.date,min(tbllogs.temp) as tempmin,max(tbllogs.temp) as tempmax,Left(avg(tbllogs.temp),4) as temp, min(tbllogs.damp) as dampmin,max(tbllogs.damp) as dampmax,Left(avg(tbllogs.damp),4) as damp from tblLogs, tblArea, tblLogger  where tbllogs.code = tblLogger.code and tblLogger.Area = tblArea.id and tblarea.project ='" + DropDownList3.SelectedValue.ToString() + "' and tbllogs.date >= '" + fDate + "' and tbllogs.date <= '" + tDate + "'  group by tblarea.name,tbllogs.date order by tbllogs.date,tblarea.name";
                     }
@@ -348,7 +348,7 @@ namespace Melnora
                 table.SetWidths(widths);
                 table.AddCell(cell2);
                 table.WriteSelectedRows(0, -1, 10, table.TotalHeight, writer.DirectContent);
-                document.SetMargins(document.LeftMargin, document.RightMargin, document.TopMargin + 30f, document.BottomMargin + 30f);
+                document.SetMargins(document.LeftMargin, document.RightMargin, 90f, 60f);
                 pdfContent = writer.DirectContent;
                 pdfContent.MoveTo(30, document.PageSize.Height - 50);
                 pdfContent.Stroke();
@@ -447,7 +447,7 @@ namespace Melnora
 
                 return;
             }
-            if  (DropDownList3.SelectedIndex == 0 && DropDownList2.SelectedIndex == 0 && DropDownList1.SelectedIndex== 0)
+            if  (DropDownList3.SelectedValue == "0" && DropDownList2.SelectedValue == "0" && DropDownList1.SelectedIndex== 0)
             {
                 Label1.Text = "برای مشاهده گزارش، انتخاب یک پروژه/شهر الزامی است.";
 
@@ -529,7 +529,7 @@ namespace Melnora
             string strSql = "";
             string strInfo = "<div class='icWarning'>خروجی فایل های اکسل و PDF زمانی امکان دارد که شما گزینه مربوط به جدول گزارش را انتخاب کرده باشید.</div>";
             #region TimeAndDate
-            if (DropDownList1.SelectedIndex == 0)
+            if (DropDownList1.SelectedValue == "0")
             {
                 if (DropDownList2.SelectedIndex == 0)
                 {
@@ -538,7 +538,7 @@ namespace Melnora
 
                         using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                         {
-                            SqlCommand command = new SqlCommand("SELECT code from tblLogger where Project = " + DropDownList3.SelectedValue.ToString(), con);
+                            SqlCommand command = new SqlCommand("SELECT code from tblLogger where Area = " + DropDownList2.SelectedValue.ToString(), con);
                             command.CommandTimeout = 1200;
 
                             SqlDataAdapter adap = new SqlDataAdapter(command);
@@ -557,7 +557,7 @@ namespace Melnora
                     }
                     else
                     {
-                        if (DropDownList3.SelectedIndex == 0)
+                        if (DropDownList3.SelectedValue == "0")
                         {
                             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                             {
@@ -837,7 +837,7 @@ namespace Melnora
             {
                 if (DropDownList3.SelectedIndex == 0)
                 {
-                    if (DropDownList2.SelectedIndex == 0)
+                    if (DropDownList2.SelectedValue == "0")
                         strSql = "SELECT tbllogger.code, tblArea.name as area,tblProjects.name as project, min(temp) as TempMin,Max(temp) as TempMax, Left(avg(temp),4) as Temp,min(damp) as DampMin,max(damp)as DampMax, Left(AVG(damp),4) as Damp FROM tblLogs,tblLogger,tblArea,tblProjects where tblLogger.Code = tblLogs.code and tbllogger.area = tblarea.id and tbllogger.project = tblprojects.id and  date='" +
                             toDate + "' and time>='" + fromTime + "' and time<='" + toTime + "' and tblprojects.id='" + DropDownList3.SelectedValue + "' group by tbllogger.code,tblArea.name,tblProjects.name";
                     else
@@ -847,7 +847,7 @@ namespace Melnora
                 }
                 else
                 {
-                    if (DropDownList2.SelectedIndex == 0)
+                    if (DropDownList2.SelectedValue == "0")
                         strSql = "SELECT tbllogger.code, tblArea.name as area,tblProjects.name as project, min(temp) as TempMin,Max(temp) as TempMax, Left(avg(temp),4) as Temp,min(damp) as DampMin,max(damp)as DampMax, Left(AVG(damp),4) as Damp FROM tblLogs,tblLogger,tblArea,tblProjects where tblLogger.Code = tblLogs.code and tbllogger.area = tblarea.id and tbllogger.project = tblprojects.id and  date='" +
                             toDate + "' and time>='" + fromTime + "' and time<='" + toTime + "' and tblprojects.id='" + DropDownList3.SelectedValue + "' group by tbllogger.code,tblArea.name,tblProjects.name";
                     else
@@ -880,12 +880,12 @@ namespace Melnora
             }
             else
             {
-                strSql = "SELECT tbllogger.code, tblArea.name as area,tblProjects.name as project, MIN(s.tempmin) as TempMin, MAX(s.tempmax) as TempMax , Left(AVG(s.temp),4) as Temp, MIN(s.dampmin) as DampMin, MAX(s.dampMax) as dampMax, Left(AVG(s.Damp),4) as Damp from ( ";
-                strSql += "select code, min(temp) as TempMin,Max(temp) as TempMax,avg(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,AVG(damp) as Damp from tblLogs  where date = '" + fromDate + "' and time >= '" + fromTime + "' group by code ";
-                strSql += "union select code, min(temp) as TempMin,Max(temp) as TempMax,avg(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,AVG(damp) as Damp from tblLogs  where date > '" + fromDate + "' and DATE< '" + toDate + "' group by code ";
-                strSql += "union select code, min(temp) as TempMin,Max(temp) as TempMax,avg(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,AVG(damp) as Damp from tblLogs  where date = '" + toDate + "' and time <= '" + toTime + "' group by code )s , tbllogger,tblArea,tblProjects ";
+                strSql = "SELECT tbllogger.code, tblArea.name as area,tblProjects.name as project, MIN(s.tempmin) as TempMin, MAX(s.tempmax) as TempMax , Left(SUM(s.temp)/SUM(s.N),4) as Temp, MIN(s.dampmin) as DampMin, MAX(s.dampMax) as dampMax, Left(SUM(s.Damp)/SUM(s.N),4) as Damp from ( ";
+                strSql += "select code, min(temp) as TempMin,Max(temp) as TempMax,sum(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,sum(damp) as Damp,count(*) as N from tblLogs  where date = '" + fromDate + "' and time >= '" + fromTime + "' group by code ";
+                strSql += "union all select code, min(temp) as TempMin,Max(temp) as TempMax,sum(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,sum(damp) as Damp,count(*) as N from tblLogs  where date > '" + fromDate + "' and DATE< '" + toDate + "' group by code ";
+                strSql += "union all select code, min(temp) as TempMin,Max(temp) as TempMax,sum(temp) as Temp,min(damp) as DampMin,max(damp)as DampMax,sum(damp) as Damp,count(*) as N from tblLogs  where date = '" + toDate + "' and time <= '" + toTime + "' group by code )s , tbllogger,tblArea,tblProjects ";
                 strSql += "where tblLogger.Code = s.code and tbllogger.area = tblarea.id and tbllogger.project = tblprojects.id ";
-                if (DropDownList3.SelectedIndex != 0)
+                if (DropDownList3.SelectedValue != "0")
                 {
                     if (DropDownList2.SelectedIndex != 0)
                         strSql += " and tblarea.id='" + DropDownList2.SelectedValue + "' ";
