@@ -143,10 +143,12 @@ namespace Melnora
             try
             {
                 int count = 0;
+                int failed = 0;
 
 
                 Label1.Text = txtData.Length.ToString();
                 DataBaseClass db = new DataBaseClass();
+                ListBox1.Items.Clear();
                 if(chkNewLogger.Checked)
                 {
                   
@@ -161,7 +163,7 @@ namespace Melnora
                         }
                         catch 
                         {
-
+                            failed++;
                         }
                     }
                 }
@@ -267,6 +269,7 @@ namespace Melnora
                         {
                             if (i != ListBox1.Items.Count)
                             {
+                                failed++;
                                 i++;
                                 continue;
                             }
@@ -289,7 +292,7 @@ namespace Melnora
                             }
                             catch 
                             {
-
+                                failed++;
                             }
                         }
                     }
@@ -369,6 +372,7 @@ namespace Melnora
                             {
                                 if (i != ListBox1.Items.Count)
                                 {
+                                    failed++;
                                     i++;
                                     continue;
                                 }
@@ -380,7 +384,9 @@ namespace Melnora
                 
                 }
                 Label1.Text = path + " &nbsp; > &nbsp; اطلاعات کارت حافظه به سرور انتقال پیدا کرد";
-                if (!RadioButton3.Checked)
+                if (failed > 0)
+                    Label1.Text += " &nbsp; (" + failed + " رکورد ثبت نشد و فایل حذف نشد)";
+                else if (!RadioButton3.Checked)
                     File.Delete(path);
             }
             catch 

@@ -87,6 +87,17 @@ public class MonitorTests
         }
     }
 
+    [Fact]
+    public void UserHeldToOneSiloSeesItAndItsReport()
+    {
+        site.User("silo5", "User", "2", "3", "5");
+        var b = new Browser(site).Login("silo5");
+        Assert.Equal(new[] { "سیلو یک" }, b.Options("DropDownList2"));
+        Assert.Equal(new[] { "سیلو شرق" }, b.Options("DropDownList3"));
+        b.Post(button: "btnReport");
+        Assert.Equal(("11", "31", "21"), (b.Of("min1"), b.Of("max1"), b.Of("avg1")));
+    }
+
     Browser Offline() => new Browser(site).Login("admin").Get("Offline.aspx");
 
     [Fact]
@@ -98,6 +109,8 @@ public class MonitorTests
         b.Upload("FileUpload1", "data.txt", card, new() { ["Source"] = "RadioButton3" }, "Button1");
         Assert.Contains("اطلاعات کارت حافظه به سرور انتقال پیدا کرد", b.Text);
         Assert.Equal(2L, site.Scalar($"select count(*) from tbllogs where code = 'CARD01' and date = '{Site.Compact(DateTime.Now)}'"));
+        b.Upload("FileUpload1", "data.txt", $"&CARD01${Gregorian}!09:50@22.000#46.0000\r\n", new() { ["Source"] = "RadioButton3" }, "Button1");
+        Assert.Equal(3L, site.Scalar($"select count(*) from tbllogs where code = 'CARD01' and date = '{Site.Compact(DateTime.Now)}'"));
         Assert.Contains(new Browser(site).Login("admin").Get("Monitor.aspx").Grid("GridView1"), r => r[2] == "CARD01" && r[3] == "22.5" && r[4] == "46.5");
         var report = new Browser(site).Login("admin").Post(new() { ["DropDownList3"] = "2" }, target: "DropDownList3");
         report.Post(new() { ["txtToTime"] = "23:59" }, "Button1");
@@ -125,6 +138,11 @@ public class MonitorTests
         b.Post(new() { ["Source"] = "RadioButton1", ["DropDownList1"] = "/" }, "Button1");
         Assert.Equal(19.0, site.Scalar("select temp from tbllogs where code = 'CARD03'"));
         Assert.False(File.Exists("/data.txt"));
+        File.WriteAllText("/data.txt", $"&CARD03${Gregorian}!06:05@19.000#40.0000\r\n&CARD03$2026/99/99!06:10@19.000#40.0000\r\n");
+        b.Post(new() { ["Source"] = "RadioButton1", ["DropDownList1"] = "/" }, "Button1");
+        Assert.Contains("1 رکورد ثبت نشد", b.Text);
+        Assert.True(File.Exists("/data.txt"));
+        File.Delete("/data.txt");
         Assert.Equal("اطلاعات دریافت نشد. لطفا مسیر درست را انتخاب کنید", Offline().Post(button: "Button1").Of("Label1"));
     }
 

@@ -68,6 +68,7 @@ namespace Melnora
                     }
                 }
                 catch { }
+                finally { myConnection.Close(); }
             }
         }
     }

@@ -61,6 +61,21 @@ namespace Melnora
 
                     SetAllArea(Session["AccessProject"].ToString());
                 }
+                else
+                {
+                    ListItem item = new ListItem();
+
+                    item.Text = Session["LoginArea"].ToString();
+                    item.Value = Session["AccessArea"].ToString();
+                    DropDownList2.Items.Add(item);
+                    DropDownList2.Enabled = false;
+                    lblSiloName.Text = item.Text;
+                    item = new ListItem();
+                    item.Text = Session["LoginProject"].ToString();
+                    item.Value = Session["AccessProject"].ToString();
+                    DropDownList3.Items.Add(item);
+                    DropDownList3.Enabled = false;
+                }
             }
         }
 
@@ -261,7 +276,7 @@ namespace Melnora
         }
         protected void btnReport_Click(object sender, EventArgs e)
         {
-            if (DropDownList2.SelectedIndex > 0)
+            if (DropDownList2.SelectedIndex > 0 || !DropDownList2.Enabled)
             {
                 DataBaseClass db = new DataBaseClass();
 
@@ -279,6 +294,13 @@ namespace Melnora
                 try
                 {
                     cn.Open();
+                    //سیلوی تنهای کاربر محدود، شماره خود را از کد دستگاه هایش می گیرد (S01L1-1)
+                    if (!DropDownList2.Enabled)
+                    {
+                        SqlCommand cmdCode = new SqlCommand("select min(code) from tblLogger where Area = @area", cn);
+                        cmdCode.Parameters.AddWithValue("@area", DropDownList2.SelectedValue);
+                        CSC = cmdCode.ExecuteScalar().ToString().Substring(0, 3);
+                    }
                     SqlCommand cmd11 = new SqlCommand("select MAX(time) from tblLogs where Date = '" + CurrDate + "'", cn);
                     CurrTime = cmd11.ExecuteScalar().ToString();
                     cn.Close();
