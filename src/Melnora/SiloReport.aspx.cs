@@ -192,7 +192,7 @@ namespace Melnora
 					Label1.Text = "ساعت باید به این شکل نوشته شود: 23:06 یعنی برای ساعت و دقیقه حتما 2 کاراکتر ثبت شود.";
 					return;
 				}
-			if (DropDownList3.SelectedIndex ==0){
+			if (DropDownList3.SelectedValue == "0"){
                 Label1.Text="برای مشاهده گزارش، انتخاب یک پروژه/شهر الزامی است.";	
 	            return;
 			}
@@ -216,7 +216,7 @@ namespace Melnora
 				fromTime = "00:00";
 				txtFromTime.Text = fromTime;
 			}
-			if (String.IsNullOrEmpty(toTime)) txtToTime.Text = DateTime.Now.ToString("HH:mm");
+			if (String.IsNullOrEmpty(toTime)) toTime = txtToTime.Text = DateTime.Now.ToString("HH:mm");
 			
 			if (Double.Parse(localFromDate) > Double.Parse(localDate))
 			    {
@@ -273,8 +273,8 @@ namespace Melnora
 			
 			string myCode = "LS01";
 			myCode = ReturnCode(drpSiloSelect.SelectedValue);
-			MakeCharts("select totalvolume,totalweight,extra from tblsilolevel where savedate >=@fromDate and savedate <=@toDate and code = @code order by id", fromDate, toDate, myCode);
-            MakeReport("select tblSiloMonitor.name, tblSiloLevel.code,tblSiloLevel.totalweight,tblSiloLevel.SaveDate,tblSiloLevel.SaveTime from tblSiloLevel,tblSiloMonitor where tblSiloLevel.Code = tblSiloMonitor.Code and savedate >=@fromDate and savedate <=@toDate and tblSiloLevel.code = @code order by savedate,savetime,tblSiloLevel.id desc", fromDate, toDate, myCode);
+			MakeCharts("select totalvolume,totalweight,extra from tblsilolevel where savedate + ' ' + savetime >=@fromDate and savedate + ' ' + savetime <=@toDate and code = @code order by id", fromDate + " " + fromTime, toDate + " " + toTime, myCode);
+            MakeReport("select tblSiloMonitor.name, tblSiloLevel.code,tblSiloLevel.totalweight,tblSiloLevel.SaveDate,tblSiloLevel.SaveTime from tblSiloLevel,tblSiloMonitor where tblSiloLevel.Code = tblSiloMonitor.Code and savedate + ' ' + savetime >=@fromDate and savedate + ' ' + savetime <=@toDate and tblSiloLevel.code = @code order by savedate,savetime,tblSiloLevel.id desc", fromDate + " " + fromTime, toDate + " " + toTime, myCode);
 			Button4.Visible = true;
 			Button5.Visible = true;
 			Button6.Visible = true;

@@ -48,7 +48,7 @@ public class SiloTests
     public void SiloReportListsReadingsAndExportsThem()
     {
         var b = Manager("SiloReport.aspx").Post(new() { ["DropDownList3"] = "1" }, target: "DropDownList3");
-        b.Post(new() { ["drpSiloSelect"] = "3" }, "BtnReport");
+        b.Post(new() { ["drpSiloSelect"] = "3", ["txtToTime"] = "23:59" }, "BtnReport");
         var rows = b.Grid("GridView2");
         Assert.Equal(new[] { "نام مخزن", "کد سنسور", "وزن غله", "تاریخ", "ساعت" }, rows[0]);
         Assert.Equal(new[] { "سیلو الف", "LS01", "71", Site.Today, "01:00" }, rows[1]);
@@ -69,6 +69,11 @@ public class SiloTests
         var b = Manager("SiloReport.aspx").Post(new() { ["DropDownList3"] = "1" }, target: "DropDownList3");
         Assert.Equal("ساعت باید به این شکل نوشته شود: 23:06 یعنی برای ساعت و دقیقه حتما 2 کاراکتر ثبت شود.",
             b.Post(new() { ["txtFromTime"] = "9:5" }, "BtnReport").Of("Label1"));
+        b.Post(new() { ["drpSiloSelect"] = "3", ["txtFromTime"] = "02:00", ["txtToTime"] = "02:30" }, "BtnReport");
+        Assert.Equal(new[] { "02:00" }, b.Grid("GridView2").Skip(1).Select(r => r[4]));
+        site.User("level1", "User", "1", "1", "All");
+        b = new Browser(site).Login("level1").Get("SiloReport.aspx").Post(new() { ["drpSiloSelect"] = "3", ["txtToTime"] = "23:59" }, "BtnReport");
+        Assert.Equal(4, b.Grid("GridView2").Count);
     }
 
     [Fact]
