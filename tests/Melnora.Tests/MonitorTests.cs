@@ -96,6 +96,7 @@ public class MonitorTests
         Assert.Equal(new[] { "سیلو شرق" }, b.Options("DropDownList3"));
         b.Post(button: "btnReport");
         Assert.Equal(("11", "31", "21"), (b.Of("min1"), b.Of("max1"), b.Of("avg1")));
+        Assert.Contains("title=\"S01L1-6: 16\"", b.Html);
     }
 
     Browser Offline() => new Browser(site).Login("admin").Get("Offline.aspx");

@@ -385,42 +385,42 @@ namespace Melnora
                                 case "l1-6":
                                     {
                                         s11.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s11.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s11.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s11.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-5":
                                     {
                                         s12.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s12.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s12.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s12.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-4":
                                     {
                                         s13.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s13.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s13.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s13.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-3":
                                     {
                                         s14.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s14.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s14.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s14.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-2":
                                     {
                                         s15.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s15.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s15.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s15.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-1":
                                     {
                                         s16.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s16.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s16.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s16.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
@@ -429,19 +429,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s31.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s31.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s31.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s31.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s41.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s41.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s41.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s41.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s21.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s21.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s21.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s21.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -451,19 +451,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s32.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s32.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s32.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s32.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s42.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s42.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s42.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s42.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s22.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s22.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s22.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s22.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -473,19 +473,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s33.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s33.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s33.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s33.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s43.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s43.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s43.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s43.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s23.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s23.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s23.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s23.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -495,19 +495,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s34.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s34.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s34.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s34.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s44.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s44.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s44.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s44.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s24.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s24.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s24.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s24.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -517,19 +517,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s35.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s35.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s35.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s35.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s45.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s45.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s45.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s45.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s25.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s25.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s25.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s25.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -539,19 +539,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s36.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s36.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s36.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s36.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s46.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s46.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s46.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s46.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s26.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s26.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s26.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s26.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -561,13 +561,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s51.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s51.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s51.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s51.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s31.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s31.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s31.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s31.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -577,13 +577,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s52.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s52.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s52.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s52.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s32.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s32.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s32.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s32.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -593,13 +593,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s53.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s53.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s53.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s53.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s33.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s33.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s33.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s33.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -609,13 +609,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s54.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s54.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s54.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s54.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s34.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s34.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s34.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s34.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -625,13 +625,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s55.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s55.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s55.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s55.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s35.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s35.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s35.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s35.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -641,13 +641,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s56.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s56.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s56.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s56.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s36.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s36.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s36.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s36.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -655,126 +655,126 @@ namespace Melnora
                                 case "l4-6":
                                     {
                                         s41.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s41.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s41.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s41.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-5":
                                     {
                                         s42.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s42.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s42.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s42.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-4":
                                     {
                                         s43.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s43.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s43.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s43.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-3":
                                     {
                                         s44.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s44.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s44.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s44.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-2":
                                     {
                                         s45.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s45.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s45.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s45.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-1":
                                     {
                                         s46.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s46.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s46.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s46.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-6":
                                     {
                                         s51.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s51.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s51.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s51.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-5":
                                     {
                                         s52.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s52.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s52.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s52.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-4":
                                     {
                                         s53.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s53.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s53.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s53.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-3":
                                     {
                                         s54.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s54.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s54.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s54.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-2":
                                     {
                                         s55.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s55.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s55.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s55.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-1":
                                     {
                                         s56.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s56.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s56.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s56.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-6":
                                     {
                                         s61.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s61.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s61.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s61.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-5":
                                     {
                                         s62.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s62.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s62.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s62.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-4":
                                     {
                                         s63.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s63.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s63.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s63.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-3":
                                     {
                                         s64.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s64.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s64.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s64.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-2":
                                     {
                                         s65.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s65.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s65.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s65.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-1":
                                     {
                                         s66.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s66.ToolTip = "S" + DropDownList2.SelectedIndex.ToString("00") + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s66.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s66.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
