@@ -437,6 +437,8 @@ namespace Melnora
         }
 		protected void DropDownList3_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			if (!drpSiloSelect.Enabled)
+				return;
 			if (DropDownList3.SelectedIndex != 0 ){
 			{
 					SetAllArea(DropDownList3.SelectedValue.ToString());

@@ -97,6 +97,9 @@ public class MonitorTests
         b.Post(button: "btnReport");
         Assert.Equal(("11", "31", "21"), (b.Of("min1"), b.Of("max1"), b.Of("avg1")));
         Assert.Contains("title=\"S01L1-6: 16\"", b.Html);
+        site.User("silo6", "User", "2", "All", "6");
+        b = new Browser(site).Login("silo6").Post(new() { ["DropDownList3"] = "3" }, target: "DropDownList3");
+        Assert.Single(b.Options("DropDownList2"));
     }
 
     Browser Offline() => new Browser(site).Login("admin").Get("Offline.aspx");

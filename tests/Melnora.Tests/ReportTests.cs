@@ -80,6 +80,10 @@ public class ReportTests
         Assert.Equal(new[] { "تاریخ", "ساعت", "L1.T", "L1.H", "L2.T", "L2.H" }, b.Grid("GridView2")[0]);
         b = new Browser(site).Login("west").Post(fields, "Button1");
         Assert.Equal(new[] { "L9" }, b.Grid("GridQuickReport").Skip(1).Select(r => r[0]));
+        site.User("anyproject", "AreaUser", "1", "All", "1");
+        b = new Browser(site).Login("anyproject").Post(new() { ["DropDownList3"] = "2" }, target: "DropDownList3");
+        Assert.Single(b.Options("DropDownList2"));
+        Assert.Contains("تعداد کل دیتالاگرها: 2", b.Post(fields, "Button1").Html);
     }
 
     [Fact]

@@ -74,6 +74,9 @@ public class SiloTests
         site.User("level1", "User", "1", "1", "All");
         b = new Browser(site).Login("level1").Get("SiloReport.aspx").Post(new() { ["drpSiloSelect"] = "3", ["txtToTime"] = "23:59" }, "BtnReport");
         Assert.Equal(4, b.Grid("GridView2").Count);
+        site.User("level3", "User", "1", "All", "3");
+        b = new Browser(site).Login("level3").Get("SiloReport.aspx").Post(new() { ["DropDownList3"] = "1" }, target: "DropDownList3");
+        Assert.Single(b.Options("drpSiloSelect"));
     }
 
     [Fact]

@@ -972,6 +972,8 @@ namespace Melnora
         }
         protected void DropDownList3_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (!DropDownList2.Enabled)
+                return;
             ClearItems();
             if (DropDownList3.SelectedIndex != 0)
             {

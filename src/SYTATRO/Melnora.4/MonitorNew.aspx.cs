@@ -259,6 +259,8 @@ namespace Melnora
         protected void DropDownList3_SelectedIndexChanged(object sender, EventArgs e)
         {
             //Project 
+            if (!DropDownList2.Enabled)
+                return;
             ClearItems();
             if (DropDownList3.SelectedIndex != 0)
             {
