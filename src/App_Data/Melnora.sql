@@ -1,5 +1,5 @@
 -- Melnora's database: the tables the pages read and write, and the least data a first manager needs
--- to log in (user admin, password admin).
+-- to log in (user admin, password admin, kept as its PBKDF2 hash).
 CREATE TABLE tblsystems (id int IDENTITY(1,1) PRIMARY KEY, name nvarchar(100), extra nvarchar(50));
 CREATE TABLE tblprojects (id int IDENTITY(1,1) PRIMARY KEY, name nvarchar(100), city nvarchar(100), system int);
 CREATE TABLE tblarea (id int IDENTITY(1,1) PRIMARY KEY, name nvarchar(100), project int, system int, manager nvarchar(100), extra nvarchar(50), lines int);
@@ -20,4 +20,4 @@ INSERT INTO tblsystems (name, extra) VALUES ('ملنورا', '');
 INSERT INTO tblprojects (name, city, system) VALUES ('انبار مرکزی', 'تهران', 1);
 INSERT INTO tblarea (name, project, system, manager, extra, lines) VALUES ('سالن یک', 1, 1, 'admin', '', 0);
 INSERT INTO tblusers (username, password, namefamily, telephone, usergroup, systemaccess, projectaccess, areaaccess, loggeraccess, enableuser, statement)
-    VALUES ('admin', 'admin', 'مدیر سامانه', '', 'Manager', '1', 'All', 'All', 'All', 1, '');
+    VALUES ('admin', 'pbkdf2$7dLJCA7cySY=$Ay7zyslf6wB+fjCHT8nr3+llUdw=', 'مدیر سامانه', '', 'Manager', '1', 'All', 'All', 'All', 1, '');
