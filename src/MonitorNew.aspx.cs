@@ -168,21 +168,21 @@ namespace Melnora
         }
         public Color getColor(double ColorValue)
         {
-            Color rr = new Color();
-            if (ColorValue >= 50) rr = Color.Red;
-            else if (ColorValue >= 45) rr = Color.FromArgb(255, 150, 0);
-            else if (ColorValue >= 40) rr = Color.FromArgb(250, 240, 0);
-            else if (ColorValue >= 35) rr = Color.FromArgb(200, 255, 0);
-            else if (ColorValue >= 30) rr = Color.FromArgb(130, 255, 0);
-            else if (ColorValue >= 25) rr = Color.FromArgb(0, 250, 0);
-            else if (ColorValue >= 20) rr = Color.FromArgb(0, 255, 200);
-            else if (ColorValue >= 16) rr = Color.FromArgb(0, 220, 255);
-            else if (ColorValue >= 12) rr = Color.FromArgb(0, 140, 255);
-            else if (ColorValue >= 7) rr = Color.FromArgb(0, 45, 255);
-            else if (ColorValue >= 0) rr = Color.FromArgb(30, 0, 255);
-            else if (ColorValue >= -5) rr = Color.FromArgb(90, 0, 255);
-            else if (ColorValue < -5) rr = Color.FromArgb(175, 0, 255);
-            return rr;
+            Color color = new Color();
+            if (ColorValue >= 50) color = Color.Red;
+            else if (ColorValue >= 45) color = Color.FromArgb(255, 150, 0);
+            else if (ColorValue >= 40) color = Color.FromArgb(250, 240, 0);
+            else if (ColorValue >= 35) color = Color.FromArgb(200, 255, 0);
+            else if (ColorValue >= 30) color = Color.FromArgb(130, 255, 0);
+            else if (ColorValue >= 25) color = Color.FromArgb(0, 250, 0);
+            else if (ColorValue >= 20) color = Color.FromArgb(0, 255, 200);
+            else if (ColorValue >= 16) color = Color.FromArgb(0, 220, 255);
+            else if (ColorValue >= 12) color = Color.FromArgb(0, 140, 255);
+            else if (ColorValue >= 7) color = Color.FromArgb(0, 45, 255);
+            else if (ColorValue >= 0) color = Color.FromArgb(30, 0, 255);
+            else if (ColorValue >= -5) color = Color.FromArgb(90, 0, 255);
+            else if (ColorValue < -5) color = Color.FromArgb(175, 0, 255);
+            return color;
         }
         private void MakeCharts(string sql)
         {
@@ -303,8 +303,8 @@ namespace Melnora
                         cmdCode.Parameters.AddWithValue("@area", DropDownList2.SelectedValue);
                         CSC = cmdCode.ExecuteScalar().ToString().Substring(0, 3);
                     }
-                    SqlCommand cmd11 = new SqlCommand("select MAX(time) from tblLogs where Date = '" + CurrDate + "'", cn);
-                    CurrTime = cmd11.ExecuteScalar().ToString();
+                    SqlCommand cmdTime = new SqlCommand("select MAX(time) from tblLogs where Date = '" + CurrDate + "'", cn);
+                    CurrTime = cmdTime.ExecuteScalar().ToString();
                     cn.Close();
                 }
                 catch
@@ -381,48 +381,48 @@ namespace Melnora
                         //تنظیم دمای لاین ها
                         for (int i = 0; i < dsAllThings.Rows.Count; i++)
                         {
-                            String xx = dsAllThings.Rows[i]["code"].ToString().Substring(3, 4).ToLower();
-                            switch (xx)
+                            String sensor = dsAllThings.Rows[i]["code"].ToString().Substring(3, 4).ToLower();
+                            switch (sensor)
                             {
                                 case "l1-6":
                                     {
                                         s11.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s11.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s11.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s11.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-5":
                                     {
                                         s12.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s12.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s12.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s12.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-4":
                                     {
                                         s13.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s13.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s13.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s13.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-3":
                                     {
                                         s14.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s14.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s14.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s14.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-2":
                                     {
                                         s15.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s15.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s15.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s15.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l1-1":
                                     {
                                         s16.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s16.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s16.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s16.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
@@ -431,19 +431,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s31.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s31.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s31.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s31.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s41.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s41.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s41.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s41.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s21.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s21.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s21.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s21.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -453,19 +453,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s32.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s32.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s32.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s32.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s42.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s42.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s42.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s42.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s22.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s22.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s22.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s22.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -475,19 +475,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s33.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s33.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s33.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s33.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s43.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s43.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s43.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s43.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s23.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s23.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s23.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s23.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -497,19 +497,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s34.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s34.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s34.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s34.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s44.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s44.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s44.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s44.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s24.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s24.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s24.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s24.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -519,19 +519,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s35.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s35.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s35.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s35.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s45.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s45.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s45.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s45.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s25.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s25.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s25.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s25.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -541,19 +541,19 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s36.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s36.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s36.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s36.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else if (lblLiners.Text.Trim() == "2")
                                         {
                                             s46.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s46.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s46.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s46.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s26.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s26.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s26.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s26.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -563,13 +563,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s51.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s51.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s51.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s51.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s31.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s31.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s31.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s31.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -579,13 +579,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s52.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s52.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s52.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s52.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s32.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s32.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s32.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s32.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -595,13 +595,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s53.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s53.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s53.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s53.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s33.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s33.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s33.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s33.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -611,13 +611,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s54.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s54.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s54.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s54.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s34.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s34.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s34.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s34.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -627,13 +627,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s55.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s55.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s55.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s55.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s35.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s35.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s35.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s35.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -643,13 +643,13 @@ namespace Melnora
                                         if (lblLiners.Text.Trim() == "3")
                                         {
                                             s56.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s56.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s56.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s56.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         else
                                         {
                                             s36.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                            s36.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                            s36.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                             s36.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         }
                                         break;
@@ -657,126 +657,126 @@ namespace Melnora
                                 case "l4-6":
                                     {
                                         s41.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s41.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s41.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s41.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-5":
                                     {
                                         s42.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s42.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s42.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s42.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-4":
                                     {
                                         s43.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s43.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s43.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s43.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-3":
                                     {
                                         s44.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s44.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s44.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s44.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-2":
                                     {
                                         s45.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s45.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s45.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s45.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l4-1":
                                     {
                                         s46.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s46.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s46.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s46.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-6":
                                     {
                                         s51.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s51.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s51.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s51.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-5":
                                     {
                                         s52.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s52.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s52.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s52.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-4":
                                     {
                                         s53.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s53.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s53.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s53.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-3":
                                     {
                                         s54.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s54.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s54.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s54.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-2":
                                     {
                                         s55.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s55.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s55.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s55.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l5-1":
                                     {
                                         s56.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s56.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s56.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s56.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-6":
                                     {
                                         s61.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s61.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s61.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s61.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-5":
                                     {
                                         s62.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s62.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s62.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s62.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-4":
                                     {
                                         s63.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s63.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s63.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s63.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-3":
                                     {
                                         s64.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s64.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s64.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s64.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-2":
                                     {
                                         s65.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s65.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s65.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s65.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }
                                 case "l6-1":
                                     {
                                         s66.Text = dsAllThings.Rows[i]["temp"].ToString();
-                                        s66.ToolTip = CSC + xx.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
+                                        s66.ToolTip = CSC + sensor.ToUpper() + ": " + dsAllThings.Rows[i]["temp"].ToString();
                                         s66.ForeColor = getColor(Double.Parse(dsAllThings.Rows[i]["temp"].ToString()));
                                         break;
                                     }

@@ -89,14 +89,14 @@ namespace Melnora
 
         private static void InsertLog(SqlConnection connection, string localDate, string date, string time, string code, string temp, string damp)
         {
-            SqlCommand commandd = new SqlCommand("insert into tbllogs(LocalDate,Date,Time,Code,Temp,Damp) values (@LocalDate,@Date,@Time,@Code,@Temp,@Damp)", connection);
-            commandd.Parameters.AddWithValue("@LocalDate", localDate);
-            commandd.Parameters.AddWithValue("@Date", date);
-            commandd.Parameters.AddWithValue("@Time", time);
-            commandd.Parameters.AddWithValue("@Code", code);
-            commandd.Parameters.AddWithValue("@Temp", temp);
-            commandd.Parameters.AddWithValue("@Damp", damp);
-            commandd.ExecuteNonQuery();
+            SqlCommand command = new SqlCommand("insert into tbllogs(LocalDate,Date,Time,Code,Temp,Damp) values (@LocalDate,@Date,@Time,@Code,@Temp,@Damp)", connection);
+            command.Parameters.AddWithValue("@LocalDate", localDate);
+            command.Parameters.AddWithValue("@Date", date);
+            command.Parameters.AddWithValue("@Time", time);
+            command.Parameters.AddWithValue("@Code", code);
+            command.Parameters.AddWithValue("@Temp", temp);
+            command.Parameters.AddWithValue("@Damp", damp);
+            command.ExecuteNonQuery();
         }
 
         protected void Button1_Click(object sender, EventArgs e)
@@ -104,7 +104,7 @@ namespace Melnora
             string path = "";
             string oldtime = "";
             string olddate = "";
-            string updateset = "Ralvirio1";
+            string lastCode = "Ralvirio1";
             string txtData = "";
 
             if (RadioButton1.Checked)
@@ -126,8 +126,8 @@ namespace Melnora
                 try
                 {
                     path = FileUpload1.FileName;
-                    Stream fileCoontent = FileUpload1.FileContent;
-                    StreamReader data = new StreamReader(fileCoontent);
+                    Stream fileContent = FileUpload1.FileContent;
+                    StreamReader data = new StreamReader(fileContent);
 
                     txtData = data.ReadToEnd();
                 }
@@ -179,17 +179,17 @@ namespace Melnora
                         {
                             string date = "";
                             string time = "";
-                            string txtTempData = "0";
+                            string damp = "0";
                             string tempDate = "";
                             string code = "";
-                            string tempc = "";
+                            string code1 = "";
+                            string code2 = "";
+                            string code3 = "";
+                            string code4 = "";
                             string temp1 = "";
                             string temp2 = "";
                             string temp3 = "";
-                            string tempd = "";
-                            string dampd = "";
-                            string dampd1 = "";
-                            string temptemp1 = "";
+                            string temp4 = "";
                             string[] RE = ListBox1.Items[i].Text.Split('&');
                             string[] DE = ListBox1.Items[i].Text.Split('$');
                             string[] TE = ListBox1.Items[i].Text.Split('!');
@@ -202,38 +202,38 @@ namespace Melnora
                                 tempDate = tempDate.Substring(0, 2) + "1" + tempDate.Substring(2, 7);
                             time = TE[1].ToString().Substring(0, 5);
                             code = RE[1].ToString().Substring(0, 6);
-                            tempc = RE[1].ToString().Substring(0, 6) + "-1";
-                            temp1 = RE[1].ToString().Substring(0, 6) + "-2";
-                            temp2 = RE[1].ToString().Substring(0, 6) + "-3";
-                            temp3 = RE[1].ToString().Substring(0, 6) + "-4";
-                            tempd = EE[1].ToString().Substring(0, 5);
-                            dampd = FE[1].ToString().Substring(0, 5);
-                            dampd1 = HE[1].ToString().Substring(0, 5);
-                            temptemp1 = GE[1].ToString().Substring(0, 5);
+                            code1 = RE[1].ToString().Substring(0, 6) + "-1";
+                            code2 = RE[1].ToString().Substring(0, 6) + "-2";
+                            code3 = RE[1].ToString().Substring(0, 6) + "-3";
+                            code4 = RE[1].ToString().Substring(0, 6) + "-4";
+                            temp1 = EE[1].ToString().Substring(0, 5);
+                            temp2 = FE[1].ToString().Substring(0, 5);
+                            temp3 = HE[1].ToString().Substring(0, 5);
+                            temp4 = GE[1].ToString().Substring(0, 5);
                             date = MiladiToShamsi(Convert.ToDateTime(tempDate));
                             db.DateToString(ref date);
 
                             //validateCode
                             if (!System.Text.RegularExpressions.Regex.IsMatch(code, "^[a-zA-Z0-9_]+$"))
                             {
-                                code = updateset;
-                                tempc = code + "-1";
-                                temp1 = code + "-2";
-                                temp2 = code + "-3";
-                                temp3 = code + "-4";
+                                code = lastCode;
+                                code1 = code + "-1";
+                                code2 = code + "-2";
+                                code3 = code + "-3";
+                                code4 = code + "-4";
                             }
-                            updateset = code;
+                            lastCode = code;
                             //validate temp damp
                             System.Text.RegularExpressions.Regex rx = new System.Text.RegularExpressions.Regex(@"^-?\d+(?:\.\d+)?");
 
-                            System.Text.RegularExpressions.Match tempmctch = rx.Match(tempd);
-                            System.Text.RegularExpressions.Match temptmctch = rx.Match(dampd);
-                            System.Text.RegularExpressions.Match dampomctch = rx.Match(dampd1);
-                            System.Text.RegularExpressions.Match daptmctch = rx.Match(temptemp1);
-                            tempd = tempmctch.ToString();
-                            dampd = temptmctch.ToString();
-                            dampd1 = dampomctch.ToString();
-                            temptemp1 = daptmctch.ToString();
+                            System.Text.RegularExpressions.Match match1 = rx.Match(temp1);
+                            System.Text.RegularExpressions.Match match2 = rx.Match(temp2);
+                            System.Text.RegularExpressions.Match match3 = rx.Match(temp3);
+                            System.Text.RegularExpressions.Match match4 = rx.Match(temp4);
+                            temp1 = match1.ToString();
+                            temp2 = match2.ToString();
+                            temp3 = match3.ToString();
+                            temp4 = match4.ToString();
 
                             if (chkTimeFormat.Checked)
                                 time = time.Substring(0, 4) + "0";
@@ -243,10 +243,10 @@ namespace Melnora
 
                                 olddate = tempDate;
                                 oldtime = time;
-                                InsertLog(connection, tempDate, date, time, tempc, tempd, txtTempData);
-                                InsertLog(connection, tempDate, date, time, temp1, dampd, txtTempData);
-                                InsertLog(connection, tempDate, date, time, temp2, dampd1, txtTempData);
-                                InsertLog(connection, tempDate, date, time, temp3, temptemp1, txtTempData);
+                                InsertLog(connection, tempDate, date, time, code1, temp1, damp);
+                                InsertLog(connection, tempDate, date, time, code2, temp2, damp);
+                                InsertLog(connection, tempDate, date, time, code3, temp3, damp);
+                                InsertLog(connection, tempDate, date, time, code4, temp4, damp);
 
 
 
@@ -257,10 +257,10 @@ namespace Melnora
 
                                 olddate = tempDate;
                                 oldtime = time;
-                                InsertLog(connection, tempDate, date, time, tempc, tempd, txtTempData);
-                                InsertLog(connection, tempDate, date, time, temp1, dampd, txtTempData);
-                                InsertLog(connection, tempDate, date, time, temp2, dampd1, txtTempData);
-                                InsertLog(connection, tempDate, date, time, temp3, temptemp1, txtTempData);
+                                InsertLog(connection, tempDate, date, time, code1, temp1, damp);
+                                InsertLog(connection, tempDate, date, time, code2, temp2, damp);
+                                InsertLog(connection, tempDate, date, time, code3, temp3, damp);
+                                InsertLog(connection, tempDate, date, time, code4, temp4, damp);
 
                             }
                             break;
@@ -330,19 +330,19 @@ namespace Melnora
 
                                 //validateCode
                                 if (!System.Text.RegularExpressions.Regex.IsMatch(code, "^[a-zA-Z0-9_]+$"))
-                                    code = updateset;
+                                    code = lastCode;
 
-                                updateset = code;
+                                lastCode = code;
 
 
                                 //validate temp damp
                                 System.Text.RegularExpressions.Regex rx = new System.Text.RegularExpressions.Regex(@"^-?\d+(?:\.\d+)?");
 
-                                System.Text.RegularExpressions.Match tempmctch = rx.Match(tempTemp);
-                                System.Text.RegularExpressions.Match dampmctch = rx.Match(tempDamp);
+                                System.Text.RegularExpressions.Match tempMatch = rx.Match(tempTemp);
+                                System.Text.RegularExpressions.Match dampMatch = rx.Match(tempDamp);
 
-                                tempTemp = tempmctch.ToString();
-                                tempDamp = dampmctch.ToString();
+                                tempTemp = tempMatch.ToString();
+                                tempDamp = dampMatch.ToString();
 
                                 if (chkTimeFormat.Checked)
                                     time = time.Substring(0, 4) + "0";

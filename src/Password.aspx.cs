@@ -23,9 +23,9 @@ namespace Melnora
             
             SqlConnection connection = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
             connection.Open();
-            SqlCommand commandd = new SqlCommand(query, connection);
-            commandd.Parameters.AddWithValue("@id", Session["LoginUserID"].ToString());
-            string oldpasshash = commandd.ExecuteScalar().ToString();
+            SqlCommand command = new SqlCommand(query, connection);
+            command.Parameters.AddWithValue("@id", Session["LoginUserID"].ToString());
+            string oldpasshash = command.ExecuteScalar().ToString();
             connection.Close();
 
             if (new DataBaseClass().CheckPassword(TextBox1.Text, oldpasshash, Session["LoginUserID"].ToString()))
@@ -35,10 +35,10 @@ namespace Melnora
                     query = "update tblusers set password=@password where id = @id";
 
                     connection.Open();
-                    commandd = new SqlCommand(query, connection);
-                    commandd.Parameters.AddWithValue("@password", new DataBaseClass().HashPassword(TextBox2.Text));
-                    commandd.Parameters.AddWithValue("@id", Session["LoginUserID"].ToString());
-                    commandd.ExecuteNonQuery();
+                    command = new SqlCommand(query, connection);
+                    command.Parameters.AddWithValue("@password", new DataBaseClass().HashPassword(TextBox2.Text));
+                    command.Parameters.AddWithValue("@id", Session["LoginUserID"].ToString());
+                    command.ExecuteNonQuery();
                     connection.Close();
                     lblError.Text = "رمز عبور شما با موفقیت ثبت شد.";
                     TextBox1.Text = "";

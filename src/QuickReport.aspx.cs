@@ -91,12 +91,12 @@ namespace Melnora
 
                 using (SqlConnection conn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                 {
-                    using (SqlCommand comand = new SqlCommand(query, conn))
+                    using (SqlCommand command = new SqlCommand(query, conn))
                     {
-                        comand.Parameters.AddWithValue("@todate", todate);
-                        comand.Parameters.AddWithValue("@fromtime", fromtime);
-                        comand.Parameters.AddWithValue("@totime", totime);
-                        using (SqlDataAdapter da = new SqlDataAdapter(comand))
+                        command.Parameters.AddWithValue("@todate", todate);
+                        command.Parameters.AddWithValue("@fromtime", fromtime);
+                        command.Parameters.AddWithValue("@totime", totime);
+                        using (SqlDataAdapter da = new SqlDataAdapter(command))
                         {
                             try
                             {
@@ -127,13 +127,13 @@ namespace Melnora
 
                 using (SqlConnection conn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                 {
-                    using (SqlCommand comand = new SqlCommand(query, conn))
+                    using (SqlCommand command = new SqlCommand(query, conn))
                     {
-                        comand.Parameters.AddWithValue("@fromdate", fromdate);
-                        comand.Parameters.AddWithValue("@todate", todate);
-                        comand.Parameters.AddWithValue("@fromtime", fromtime);
-                        comand.Parameters.AddWithValue("@totime", totime);
-                        using (SqlDataAdapter da = new SqlDataAdapter(comand))
+                        command.Parameters.AddWithValue("@fromdate", fromdate);
+                        command.Parameters.AddWithValue("@todate", todate);
+                        command.Parameters.AddWithValue("@fromtime", fromtime);
+                        command.Parameters.AddWithValue("@totime", totime);
+                        using (SqlDataAdapter da = new SqlDataAdapter(command))
                         {
                             try
                             {

@@ -664,35 +664,35 @@ namespace Melnora
 
                     QuickReportMaker(strStartDate, strEndDate, strStartTime, strEndTime);
 
-                    int QuickBrushes = QuickView.Rows.Count;
+                    int reportedLoggerCount = QuickView.Rows.Count;
 
 
-                    int ServerBrushes = dtSql.Rows.Count;
-                    if (ServerBrushes == 0)
+                    int loggerCount = dtSql.Rows.Count;
+                    if (loggerCount == 0)
                     {
                         Label1.Text = "گزارشی برای نمایش وجود ندارد";
                         return;
                     }
-                    if (QuickBrushes <= ServerBrushes)
-                        strInfo += "<table class='tblLogger'><tr><td> تعداد کل دیتالاگرها: " + ServerBrushes.ToString() + "</td><td>&nbsp; &nbsp;</td><td>تعداد دیتالاگرهای دارای گزارش: " + QuickBrushes.ToString() + "</td></tr></table>";
+                    if (reportedLoggerCount <= loggerCount)
+                        strInfo += "<table class='tblLogger'><tr><td> تعداد کل دیتالاگرها: " + loggerCount.ToString() + "</td><td>&nbsp; &nbsp;</td><td>تعداد دیتالاگرهای دارای گزارش: " + reportedLoggerCount.ToString() + "</td></tr></table>";
                     else
-                        strInfo += "<table class='tblLogger'><tr><td> تعداد کل دیتالاگرها: " + ServerBrushes.ToString() + "</td><td>&nbsp; &nbsp;</td><td>تعداد دیتالاگرهای دارای گزارش: " + ServerBrushes.ToString() + "</td></tr></table>";
+                        strInfo += "<table class='tblLogger'><tr><td> تعداد کل دیتالاگرها: " + loggerCount.ToString() + "</td><td>&nbsp; &nbsp;</td><td>تعداد دیتالاگرهای دارای گزارش: " + loggerCount.ToString() + "</td></tr></table>";
 
-                    if (QuickBrushes == 0)
+                    if (reportedLoggerCount == 0)
                     {
                         Label1.Text = "گزارشی برای نمایش وجود ندارد";
                         return;
                     }
-                    if (ServerBrushes != QuickBrushes)
+                    if (loggerCount != reportedLoggerCount)
                     {
-                        if (QuickBrushes > ServerBrushes)
+                        if (reportedLoggerCount > loggerCount)
                         {
-                            QuickBrushes = ServerBrushes;
+                            reportedLoggerCount = loggerCount;
                         }
                         else
                         {
                             dtSql.Rows.Clear();
-                            for (int i = 0; i != QuickBrushes; i++)
+                            for (int i = 0; i != reportedLoggerCount; i++)
                             {
                                 dtSql.Rows.Add(QuickView.Rows[i][0].ToString());
                             }
