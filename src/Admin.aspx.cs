@@ -51,7 +51,6 @@ namespace Melnora
         }
         private void SetAllLogger (string Area)
         {
-            SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
             string MySQL = "";
             string MyValue = "";
 
@@ -61,7 +60,7 @@ namespace Melnora
                 {
                     if (Area.ToLower() == "all")
                     {
-                        MyValue = DropDownList3.SelectedValue.ToString();
+                        MyValue = DropDownList3.SelectedValue;
                         MySQL = "select * from tbllogger where project = @value";
                     }
                     else
@@ -96,16 +95,16 @@ namespace Melnora
                     MySQL = "select * from tbllogger where area = @value";
                 }
             }
-            using (SqlConnection myConnection2 = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+            using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {
-                using (SqlCommand myCommand = new SqlCommand(MySQL, myConnection2))
+                using (SqlCommand myCommand = new SqlCommand(MySQL, myConnection))
                 {
                     myCommand.Parameters.AddWithValue("@value", MyValue);
                     using (SqlDataAdapter MyDataAdapter = new SqlDataAdapter(myCommand))
                     {
                         try
                         {
-                            myConnection2.Open();
+                            myConnection.Open();
                             
                             System.Data.DataTable dt = new System.Data.DataTable();
                             MyDataAdapter.Fill(dt);
@@ -206,7 +205,7 @@ namespace Melnora
         protected void DropDownList2_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (DropDownList2.SelectedIndex != 0)
-                SetAllLogger(DropDownList2.SelectedValue.ToString());
+                SetAllLogger(DropDownList2.SelectedValue);
             else
                 SetAllLogger("all");
         }
@@ -214,7 +213,7 @@ namespace Melnora
         {
             if (DropDownList3.SelectedIndex != 0)
             {
-                SetAllArea(DropDownList3.SelectedValue.ToString());
+                SetAllArea(DropDownList3.SelectedValue);
             }
             else
                 SetAllArea("all");

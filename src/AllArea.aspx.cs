@@ -30,7 +30,6 @@ namespace Melnora
                     }
                 }
             }
-            SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
             string MySQL = "";
             string MyValue = "";
             if (Session["AccessProject"].ToString().ToLower() == "all")
@@ -41,18 +40,18 @@ namespace Melnora
             else
             {
                 MySQL = "select tblarea.name,tblprojects.name + ' - ' + tblprojects.city as project from tblarea,tblprojects where tblarea.project=tblprojects.id and tblarea.project = @value";
-                MyValue = DropDownList3.SelectedValue.ToString();
+                MyValue = DropDownList3.SelectedValue;
             }
-            using (SqlConnection myConnection2 = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+            using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {
-                using (SqlCommand myCommand = new SqlCommand(MySQL, myConnection2))
+                using (SqlCommand myCommand = new SqlCommand(MySQL, myConnection))
                 {
                     myCommand.Parameters.AddWithValue("@value", MyValue);
                     using (SqlDataAdapter MyDataAdapter = new SqlDataAdapter(myCommand))
                     {
                         try
                         {
-                            myConnection2.Open();
+                            myConnection.Open();
 
                             System.Data.DataTable dt = new System.Data.DataTable();
                             MyDataAdapter.Fill(dt);
@@ -103,7 +102,7 @@ namespace Melnora
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand(MySQL, myConnection);
                 myCommand.Parameters.AddWithValue("@name", txtNewArea.Text);
-                myCommand.Parameters.AddWithValue("@project", DropDownList3.SelectedValue.ToString());
+                myCommand.Parameters.AddWithValue("@project", DropDownList3.SelectedValue);
                 myCommand.Parameters.AddWithValue("@system", Session["AccessSystem"].ToString());
                 myCommand.Parameters.AddWithValue("@manager", txtManager.Text);
                 myCommand.ExecuteNonQuery();

@@ -69,7 +69,7 @@ namespace Melnora
             int gm2 = gm - 1;
             int gd2 = gd - 1;
 
-            int gDayNo = 365 * gy2 + (int)((gy2 + 3) / 4) - (int)((gy2 + 99) / 100) + (int)((gy2 + 399) / 400);
+            int gDayNo = 365 * gy2 + (gy2 + 3) / 4 - (gy2 + 99) / 100 + (gy2 + 399) / 400;
 
             for (i = 0; i < gm2; ++i)
                 gDayNo += gdaysofmonth[i];
@@ -80,16 +80,16 @@ namespace Melnora
 
             int jDayNo = gDayNo - 79;
 
-            int jNp = (int)((jDayNo / 12053));
+            int jNp = jDayNo / 12053;
             jDayNo %= 12053;
 
-            jy = 979 + 33 * jNp + 4 * (int)(jDayNo / 1461);
+            jy = 979 + 33 * jNp + 4 * (jDayNo / 1461);
 
             jDayNo %= 1461;
 
             if (jDayNo >= 366)
             {
-                jy += (int)((jDayNo - 1) / 365);
+                jy += (jDayNo - 1) / 365;
                 jDayNo = (jDayNo - 1) % 365;
             }
 

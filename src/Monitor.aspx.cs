@@ -24,7 +24,6 @@ namespace Melnora
             else
             {
                 string SQL = "", maxtime = "";
-                DataBaseClass db = new DataBaseClass();
                 string today = db.CurrentDate();
                 db.DateToString(ref today);
                 GridView1.AutoGenerateColumns = false;

@@ -200,17 +200,15 @@ namespace Melnora
                 DataTable dsChart = new DataTable();
                 da.Fill(dsChart);
                 C1LineChart1.DataSource = dsChart;
-                List<C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding> CBs = new List<C1ChartBinding>();
                 for (int i = 2; i != dsChart.Columns.Count; i++)
                 {
-                    CBs.Add(new C1ChartBinding()
+                    C1LineChart1.DataBindings.Add(new C1ChartBinding()
                     {
                         XField = "time",
                         XFieldType = ChartDataXFieldType.String,
                         YField = dsChart.Columns[i].ColumnName,
                         YFieldType = ChartDataYFieldType.Number
                     });
-                    C1LineChart1.DataBindings.Add(CBs[i - 2]);
                 }
                 C1LineChart1.DataBind();
                 cn.Close();
@@ -264,7 +262,7 @@ namespace Melnora
             ClearItems();
             if (DropDownList3.SelectedIndex != 0)
             {
-                SetAllArea(DropDownList3.SelectedValue.ToString());
+                SetAllArea(DropDownList3.SelectedValue);
             }
             else
                 SetAllArea("all");

@@ -132,7 +132,7 @@ namespace Melnora
         {
             if (DropDownList3.SelectedIndex != 0)
             {
-                SetAllArea(DropDownList3.SelectedValue.ToString());
+                SetAllArea(DropDownList3.SelectedValue);
             }
             else SetAllArea("all");
         }
@@ -161,8 +161,8 @@ namespace Melnora
                 MyComm.Parameters.AddWithValue("@model", drpModel.SelectedItem.ToString());
                 MyComm.Parameters.AddWithValue("@connection", DropDownList1.SelectedItem.ToString());
                 MyComm.Parameters.AddWithValue("@system", Session["AccessSystem"].ToString());
-                MyComm.Parameters.AddWithValue("@project", DropDownList3.SelectedValue.ToString());
-                MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedValue.ToString());
+                MyComm.Parameters.AddWithValue("@project", DropDownList3.SelectedValue);
+                MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedValue);
                 MyComm.Parameters.AddWithValue("@operator", Session["LoginUserID"].ToString());
                 MyComm.Parameters.AddWithValue("@savedate", txtSaveDate.Text);
                 MyComm.Parameters.AddWithValue("@tempmin", txtMinTemp.Text);
@@ -175,7 +175,7 @@ namespace Melnora
             }
             catch (Exception Err)
             {
-                if (Err.Message.ToString().Contains("PRIMARY KEY"))
+                if (Err.Message.Contains("PRIMARY KEY"))
                 {
                     lblState.Text = "کد دستگاه مورد نظر قبلا ثبت شده است";
                     txtCode.BackColor = System.Drawing.Color.LemonChiffon;

@@ -36,7 +36,7 @@ namespace Melnora
                 DropDownList1.Items.Clear();
                 System.Data.SqlClient.SqlDataReader MyRdr;
                 System.Data.SqlClient.SqlCommand MyComm = new System.Data.SqlClient.SqlCommand(MyStr, MyConn);
-                MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedValue.ToString());
+                MyComm.Parameters.AddWithValue("@area", DropDownList2.SelectedValue);
                 MyRdr = MyComm.ExecuteReader();
                 ListItem MyItem = new ListItem();
                 MyItem.Text = "همه دستگاه ها";
@@ -61,7 +61,7 @@ namespace Melnora
         {
             if (DropDownList3.SelectedIndex != 0)
             {
-                SetAllArea(DropDownList3.SelectedValue.ToString());
+                SetAllArea(DropDownList3.SelectedValue);
             }
             else SetAllArea("all");
         }
@@ -237,7 +237,7 @@ namespace Melnora
             }
             catch (Exception Err)
             {
-                if (Err.Message.ToString().Contains("PRIMARY KEY"))
+                if (Err.Message.Contains("PRIMARY KEY"))
                 {
                     lblError.Text = "نام کاربری مورد نظر قبلا ثبت شده است. نام کاربری را تغییر دهید";
                     txtUser.BackColor = System.Drawing.Color.LemonChiffon;

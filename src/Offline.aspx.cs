@@ -197,19 +197,19 @@ namespace Melnora
                             string[] FE = ListBox1.Items[i].Text.Split('#');
                             string[] HE = ListBox1.Items[i].Text.Split('^');
                             string[] GE = ListBox1.Items[i].Text.Split('*');
-                            tempDate = DE[1].ToString().Substring(0, 10);
+                            tempDate = DE[1].Substring(0, 10);
                             if (tempDate.Substring(9,1)=="!")
                                 tempDate = tempDate.Substring(0, 2) + "1" + tempDate.Substring(2, 7);
-                            time = TE[1].ToString().Substring(0, 5);
-                            code = RE[1].ToString().Substring(0, 6);
-                            code1 = RE[1].ToString().Substring(0, 6) + "-1";
-                            code2 = RE[1].ToString().Substring(0, 6) + "-2";
-                            code3 = RE[1].ToString().Substring(0, 6) + "-3";
-                            code4 = RE[1].ToString().Substring(0, 6) + "-4";
-                            temp1 = EE[1].ToString().Substring(0, 5);
-                            temp2 = FE[1].ToString().Substring(0, 5);
-                            temp3 = HE[1].ToString().Substring(0, 5);
-                            temp4 = GE[1].ToString().Substring(0, 5);
+                            time = TE[1].Substring(0, 5);
+                            code = RE[1].Substring(0, 6);
+                            code1 = RE[1].Substring(0, 6) + "-1";
+                            code2 = RE[1].Substring(0, 6) + "-2";
+                            code3 = RE[1].Substring(0, 6) + "-3";
+                            code4 = RE[1].Substring(0, 6) + "-4";
+                            temp1 = EE[1].Substring(0, 5);
+                            temp2 = FE[1].Substring(0, 5);
+                            temp3 = HE[1].Substring(0, 5);
+                            temp4 = GE[1].Substring(0, 5);
                             date = MiladiToShamsi(Convert.ToDateTime(tempDate));
                             db.DateToString(ref date);
 
@@ -318,13 +318,13 @@ namespace Melnora
                                 string[] EE = ListBox1.Items[i].Text.Split('@');
                                 string[] FE = ListBox1.Items[i].Text.Split('#');
 
-                                tempDate = DE[1].ToString().Substring(0, 10);
+                                tempDate = DE[1].Substring(0, 10);
                                 if (tempDate.Substring(9, 1) == "!")
                                     tempDate = tempDate.Substring(0, 2) + "1" + tempDate.Substring(2, 7);
-                                time = TE[1].ToString().Substring(0, 5);
-                                code = RE[1].ToString().Substring(0, 6);
-                                tempTemp = EE[1].ToString().Substring(0, 6);
-                                tempDamp = FE[1].ToString().Substring(0, 7);
+                                time = TE[1].Substring(0, 5);
+                                code = RE[1].Substring(0, 6);
+                                tempTemp = EE[1].Substring(0, 6);
+                                tempDamp = FE[1].Substring(0, 7);
                                 date = MiladiToShamsi(Convert.ToDateTime(tempDate));
                                 db.DateToString(ref date);
 

@@ -45,7 +45,6 @@ namespace Melnora
             Label1.Visible = true;
 
             string query = "";
-            DataBaseClass db = new DataBaseClass();
 
             string tempdate = db.CurrentDate();
             db.DateToString(ref tempdate);

@@ -76,8 +76,7 @@ namespace Melnora
                         DataTable dtList = new DataTable();
                         adap.Fill(dtList);
 
-                        DataView dv = new DataView();
-                        dv = dtList.DefaultView;
+                        DataView dv = dtList.DefaultView;
                         GridView2.DataSource = dv;
                         GridView2.DataBind();
                         this.ViewState["dtList"] = dtList;
@@ -115,11 +114,11 @@ namespace Melnora
                     string strsql = "";
                     if (DropDownList2.SelectedValue == "0")
                     {
-                        strsql = "select tblarea.name,tbllogs.date,min(tbllogs.temp) as tempmin,max(tbllogs.temp) as tempmax,Left(avg(tbllogs.temp),4) as temp, min(tbllogs.damp) as dampmin,max(tbllogs.damp) as dampmax,Left(avg(tbllogs.damp),4) as damp from tblLogs, tblArea, tblLogger  where tbllogs.code = tblLogger.code and tblLogger.Area = tblArea.id and tblarea.project ='" + DropDownList3.SelectedValue.ToString() + "' and tbllogs.date >= '" + fDate + "' and tbllogs.date <= '" + tDate + "'  group by tblarea.name,tbllogs.date order by tbllogs.date,tblarea.name";
+                        strsql = "select tblarea.name,tbllogs.date,min(tbllogs.temp) as tempmin,max(tbllogs.temp) as tempmax,Left(avg(tbllogs.temp),4) as temp, min(tbllogs.damp) as dampmin,max(tbllogs.damp) as dampmax,Left(avg(tbllogs.damp),4) as damp from tblLogs, tblArea, tblLogger  where tbllogs.code = tblLogger.code and tblLogger.Area = tblArea.id and tblarea.project ='" + DropDownList3.SelectedValue + "' and tbllogs.date >= '" + fDate + "' and tbllogs.date <= '" + tDate + "'  group by tblarea.name,tbllogs.date order by tbllogs.date,tblarea.name";
                     }
                     else
                     {
-                        strsql = "select tblarea.name,tbllogs.date,min(tbllogs.temp) as tempmin,max(tbllogs.temp) as tempmax,Left(avg(tbllogs.temp),4) as temp, min(tbllogs.damp) as dampmin,max(tbllogs.damp) as dampmax,Left(avg(tbllogs.damp),4) as damp from tblLogs, tblArea, tblLogger  where tbllogs.code = tblLogger.code and tblLogger.Area = tblArea.id and tblarea.id ='" + DropDownList2.SelectedValue.ToString() + "' and tbllogs.date >= '" + fDate + "' and tbllogs.date <= '" + tDate + "'  group by tblarea.name,tbllogs.date order by tbllogs.date,tblarea.name";
+                        strsql = "select tblarea.name,tbllogs.date,min(tbllogs.temp) as tempmin,max(tbllogs.temp) as tempmax,Left(avg(tbllogs.temp),4) as temp, min(tbllogs.damp) as dampmin,max(tbllogs.damp) as dampmax,Left(avg(tbllogs.damp),4) as damp from tblLogs, tblArea, tblLogger  where tbllogs.code = tblLogger.code and tblLogger.Area = tblArea.id and tblarea.id ='" + DropDownList2.SelectedValue + "' and tbllogs.date >= '" + fDate + "' and tbllogs.date <= '" + tDate + "'  group by tblarea.name,tbllogs.date order by tbllogs.date,tblarea.name";
                     }
                     SqlCommand command = new SqlCommand(strsql, con);
                     command.CommandTimeout = 1200;
@@ -130,8 +129,7 @@ namespace Melnora
                         con.Open();
                         DataTable dtList = new DataTable();
                         adap.Fill(dtList);
-                        DataView dv = new DataView();
-                        dv = dtList.DefaultView;
+                        DataView dv = dtList.DefaultView;
                         GridViewMean.DataSource = dv;
                         GridViewMean.DataBind();
                         con.Close();
@@ -229,7 +227,7 @@ namespace Melnora
                         C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding xBinding = new C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding();
                         xBinding.XField = "time";
                         xBinding.XFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataXFieldType.String;
-                        xBinding.YField = dt.Columns[i].ColumnName.ToString();
+                        xBinding.YField = dt.Columns[i].ColumnName;
                         xBinding.YFieldType = default(C1.Web.Wijmo.Controls.C1Chart.ChartDataYFieldType);
                         C1LineChart2.DataBindings.Add(xBinding);
                     }
@@ -389,7 +387,7 @@ namespace Melnora
                     HttpContext.Current.Response.Write("<Td style='background:#65d3fc'>");
                     //Get column headers  and make it as bold in excel columns
                     HttpContext.Current.Response.Write("<B>");
-                    HttpContext.Current.Response.Write(GridView2.Columns[j].HeaderText.ToString());
+                    HttpContext.Current.Response.Write(GridView2.Columns[j].HeaderText);
                     HttpContext.Current.Response.Write("</B>");
                     HttpContext.Current.Response.Write("</Td>");
                 }
@@ -460,13 +458,12 @@ namespace Melnora
 
             if ((!CheckBox1.Checked) && (!CheckBox2.Checked))
                 CheckBox1.Checked = true;
-            DataBaseClass DB = new DataBaseClass();
-            string strCurrentDate = DB.CurrentDate();
-            DB.DateToString(ref strCurrentDate);
+            string strCurrentDate = db.CurrentDate();
+            db.DateToString(ref strCurrentDate);
             string strStartDate = txtFromDate.Text;
-            DB.DateToString(ref strStartDate);
+            db.DateToString(ref strStartDate);
             string strEndDate = txtToDate.Text;
-            DB.DateToString(ref strEndDate);
+            db.DateToString(ref strEndDate);
 
             string strStartTime = txtFromTime.Text.Replace("'", "''");
             string strEndTime = txtToTime.Text.Replace("'", "''");
@@ -505,9 +502,9 @@ namespace Melnora
             if (double.Parse(strStartDate) > double.Parse(strCurrentDate))
             {
                 strStartDate = strCurrentDate;
-                txtFromDate.Text = DB.CurrentDate();
+                txtFromDate.Text = db.CurrentDate();
                 strEndDate = strCurrentDate;
-                txtToDate.Text = DB.CurrentDate();
+                txtToDate.Text = db.CurrentDate();
                 strStartTime = "00:00";
                 txtFromTime.Text = strStartTime;
                 string ftempHour = System.DateTime.Now.Hour.ToString();
@@ -517,7 +514,7 @@ namespace Melnora
             if (double.Parse(strEndDate) > double.Parse(strCurrentDate))
             {
                 strEndDate = strCurrentDate;
-                txtToDate.Text = DB.CurrentDate();
+                txtToDate.Text = db.CurrentDate();
                 string ftempHour = System.DateTime.Now.Hour.ToString();
                 string ftempMinute = System.DateTime.Now.Minute.ToString();
                 txtToTime.Text = ((ftempHour.Length < 2) ? "0" + ftempHour : ftempHour) + ":" + ((ftempMinute.Length < 2) ? "0" + ftempMinute : ftempMinute);
@@ -538,7 +535,7 @@ namespace Melnora
 
                         using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                         {
-                            SqlCommand command = new SqlCommand("SELECT code from tblLogger where Area = " + DropDownList2.SelectedValue.ToString(), con);
+                            SqlCommand command = new SqlCommand("SELECT code from tblLogger where Area = " + DropDownList2.SelectedValue, con);
                             command.CommandTimeout = 1200;
 
                             SqlDataAdapter adap = new SqlDataAdapter(command);
@@ -582,7 +579,7 @@ namespace Melnora
                         {
                             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                             {
-                                SqlCommand command = new SqlCommand("SELECT code from tblLogger where Project = " + DropDownList3.SelectedValue.ToString(), con);
+                                SqlCommand command = new SqlCommand("SELECT code from tblLogger where Project = " + DropDownList3.SelectedValue, con);
                                 command.CommandTimeout = 1200;
 
                                 SqlDataAdapter adap = new SqlDataAdapter(command);
@@ -605,7 +602,7 @@ namespace Melnora
                 {
                     using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
                     {
-                        SqlCommand command = new SqlCommand("SELECT code from tblLogger where Area = " + DropDownList2.SelectedValue.ToString(), con);
+                        SqlCommand command = new SqlCommand("SELECT code from tblLogger where Area = " + DropDownList2.SelectedValue, con);
 
                         SqlDataAdapter adap = new SqlDataAdapter(command);
                         try
@@ -947,7 +944,7 @@ namespace Melnora
             ClearItems();
             if (DropDownList2.SelectedIndex != 0)
             {
-                string strsql = "select id,code from tbllogger where area = " + DropDownList2.SelectedValue.ToString();
+                string strsql = "select id,code from tbllogger where area = " + DropDownList2.SelectedValue;
                 SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                 con.Open();
                 CheckBoxList1.Items.Clear();
@@ -977,7 +974,7 @@ namespace Melnora
             ClearItems();
             if (DropDownList3.SelectedIndex != 0)
             {
-                SetAllArea(DropDownList3.SelectedValue.ToString());
+                SetAllArea(DropDownList3.SelectedValue);
             }
             else
                 SetAllArea("all");

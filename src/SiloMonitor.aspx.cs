@@ -225,7 +225,7 @@ namespace Melnora
 
             if (DropDownList3.SelectedIndex != 0)
             {
-                SetAllArea(DropDownList3.SelectedValue.ToString());
+                SetAllArea(DropDownList3.SelectedValue);
             }
             else
                 SetAllArea("all");
@@ -249,15 +249,14 @@ namespace Melnora
 				sda.Fill(dt);
 
 				this.C1LineChart2.DataSource = dt;
-				List<C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding> b = new List<C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding>();
 				for (int k = 0; k != dt.Columns.Count - 1; k++)
 				{
-					b.Add(new C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding());
-					b[k].XField = "extra";
-					b[k].XFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataXFieldType.String;
-					b[k].YField = dt.Columns[k].ColumnName;
-					b[k].YFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataYFieldType.Number;
-					this.C1LineChart2.DataBindings.Add(b[k]);
+					C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding binding = new C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding();
+					binding.XField = "extra";
+					binding.XFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataXFieldType.String;
+					binding.YField = dt.Columns[k].ColumnName;
+					binding.YFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataYFieldType.Number;
+					this.C1LineChart2.DataBindings.Add(binding);
 				}
 				this.C1LineChart2.DataBind();
 				cnx.Close();

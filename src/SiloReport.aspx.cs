@@ -271,8 +271,7 @@ namespace Melnora
 					// Add the newly created bound field to the GridView.
 			GridView2.Columns.Add(dataColumn);
 			
-			string myCode = "LS01";
-			myCode = ReturnCode(drpSiloSelect.SelectedValue);
+			string myCode = ReturnCode(drpSiloSelect.SelectedValue);
 			MakeCharts("select totalvolume,totalweight,extra from tblsilolevel where savedate + ' ' + savetime >=@fromDate and savedate + ' ' + savetime <=@toDate and code = @code order by id", fromDate + " " + fromTime, toDate + " " + toTime, myCode);
             MakeReport("select tblSiloMonitor.name, tblSiloLevel.code,tblSiloLevel.totalweight,tblSiloLevel.SaveDate,tblSiloLevel.SaveTime from tblSiloLevel,tblSiloMonitor where tblSiloLevel.Code = tblSiloMonitor.Code and savedate + ' ' + savetime >=@fromDate and savedate + ' ' + savetime <=@toDate and tblSiloLevel.code = @code order by savedate,savetime,tblSiloLevel.id desc", fromDate + " " + fromTime, toDate + " " + toTime, myCode);
 			Button4.Visible = true;
@@ -328,7 +327,7 @@ namespace Melnora
                 {
                     HttpContext.Current.Response.Write("<Td style='background:#65d3fc'>");
                     HttpContext.Current.Response.Write("<B>");
-                    HttpContext.Current.Response.Write(GridView2.Columns[j].HeaderText.ToString());
+                    HttpContext.Current.Response.Write(GridView2.Columns[j].HeaderText);
                     HttpContext.Current.Response.Write("</B>");
                     HttpContext.Current.Response.Write("</Td>");
                 }
@@ -377,7 +376,6 @@ namespace Melnora
 			DataTable dt = new DataTable();
 			MyadapterSql.Fill(dt);
 			C1LineChart1.DataSource = dt;
-			List<C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding> cModel = new List<C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding>();
 			for (int i = 0 ; i != dt.Columns.Count - 1 ; i++)
 			    {
 					C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding binding = new C1.Web.Wijmo.Controls.C1Chart.C1ChartBinding();
@@ -385,8 +383,7 @@ namespace Melnora
 					binding.XFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataXFieldType.Auto;
 					binding.YField = dt.Columns[i].ColumnName ;
 					binding.YFieldType = C1.Web.Wijmo.Controls.C1Chart.ChartDataYFieldType.Auto;
-					cModel.Add(binding);
-					C1LineChart1.DataBindings.Add(cModel[i]);
+					C1LineChart1.DataBindings.Add(binding);
 				}
 			
 			C1LineChart1.DataBind() ;
@@ -418,8 +415,7 @@ namespace Melnora
                         conn.Open();
                         DataTable dt = new DataTable();
                         da.Fill(dt);
-                        DataView DV = new DataView();
-                        DV = dt.DefaultView;
+                        DataView DV = dt.DefaultView;
                         GridView2.DataSource = DV;
                         GridView2.DataBind();
                         this.ViewState["dtList"] = dt;
@@ -441,7 +437,7 @@ namespace Melnora
 				return;
 			if (DropDownList3.SelectedIndex != 0 ){
 			{
-					SetAllArea(DropDownList3.SelectedValue.ToString());
+					SetAllArea(DropDownList3.SelectedValue);
 			}
 		}
 			else SetAllArea("all");

@@ -16,8 +16,7 @@ namespace Melnora
         [WebMethod]
         public TableLogs GetLogs(string code)
         {
-            TableLogs tblLogs = TableLogs.GetLogsbyCode(code);
-            return tblLogs;
+            return TableLogs.GetLogsbyCode(code);
         }
     }
     public class TableLogs
