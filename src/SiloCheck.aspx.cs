@@ -37,9 +37,9 @@ namespace Melnora
 					SQLConnection1.Open();
 					string codeSelected = ReturnCode(Page.Request.QueryString["Run"]);
 
-					SqlCommand comm1 = new SqlCommand("insert into tblcommands(ishex,command,active) values('1',@command,'1')", SQLConnection1);
-					comm1.Parameters.AddWithValue("@command", codeSelected);
-					comm1.ExecuteNonQuery();
+					SqlCommand comm = new SqlCommand("insert into tblcommands(ishex,command,active) values('1',@command,'1')", SQLConnection1);
+					comm.Parameters.AddWithValue("@command", codeSelected);
+					comm.ExecuteNonQuery();
 					SQLConnection1.Close();
 				}
 				catch

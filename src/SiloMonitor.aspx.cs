@@ -421,10 +421,10 @@ namespace Melnora
 						litGraph.Text += "<div class='thermometer-outer thermometer-outer-v " + SiloProperties + "'>"+
                         "<div class='thermometer-inner thermometer-inner-v'></div>" +
                     "</div>";
-						string signal2 = reader2["sensor1signal"].ToString();
-						if (signal2 == "0")
-							signal2 = reader2["sensor2signal"].ToString();
-						lblMessage.Text = checkSignal(signal2);
+						string signal = reader2["sensor1signal"].ToString();
+						if (signal == "0")
+							signal = reader2["sensor2signal"].ToString();
+						lblMessage.Text = checkSignal(signal);
 						litSilo.Text += "<tr><td colspan='2'>آخرین بررسی سطح و وزن:</td><td class='color-redLight' colspan='2'>"+ reader2["savedate"].ToString() + " " + reader2["savetime"].ToString()+ "</td><td>آخرین وضعیت:</td><td class='color-redLight'>" + checkStatus + "</td></tr>";
 						litSilo.Text += "<tr><td colspan='2'>ارتفاع سطح فعلی:</td><td class='color-Magenta' colspan='2'>" + workW.ToString() + " میلیمتر" + "</td><td>فاصله سنجیده شده:</td><td class='color-Magenta'>" + reader2["meansens"].ToString() + " میلیمتر" + "</td></tr></table>";
 						gW = Weight * 100 / gW;
