@@ -10,7 +10,7 @@ namespace Melnora
     {
         private string ReturnCode(string myArea)
         {
-            SqlConnection SQLConnection1 = new SqlConnection();
+            using SqlConnection SQLConnection1 = new SqlConnection();
             SQLConnection1.ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
             SQLConnection1.Open();
             SqlCommand comm = new SqlCommand("select extra from tblsilomonitor where area = @area", SQLConnection1);
@@ -32,7 +32,7 @@ namespace Melnora
             {
 				try
 				{
-					SqlConnection SQLConnection1 = new SqlConnection();
+					using SqlConnection SQLConnection1 = new SqlConnection();
 					SQLConnection1.ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
 					SQLConnection1.Open();
 					string codeSelected = ReturnCode(Page.Request.QueryString["Run"]);

@@ -239,7 +239,7 @@ namespace Melnora
 				this.C1LineChart2.Visible = true;
 				this.C1LineChart2.SeriesList.Clear();
 				string Conn = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
-				SqlConnection cnx = new SqlConnection(Conn);
+				using SqlConnection cnx = new SqlConnection(Conn);
 				SqlCommand SqlCmd = new SqlCommand(sql, cnx);
 				SqlCmd.CommandTimeout = 1200;
 				SqlDataAdapter sda = new SqlDataAdapter(SqlCmd);
@@ -271,7 +271,7 @@ namespace Melnora
 		{
 			try
 			{
-				SqlConnection SQLConnection1 = new SqlConnection();
+				using SqlConnection SQLConnection1 = new SqlConnection();
 				SQLConnection1.ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
 				SQLConnection1.Open();
 				SqlCommand comm = new SqlCommand("select code from tblsilomonitor where area = @area", SQLConnection1);
@@ -284,6 +284,8 @@ namespace Melnora
 			}
 			catch
 			{
+				litGraph.Text = "";
+				lblMessage.Text = "اطلاعات این سیلو ثبت نشده است";
 				return "";
 			}
 		}
@@ -294,7 +296,7 @@ namespace Melnora
 				try
 				{
 					MakeCharts("select top 30 totalvolume,totalweight,extra from tblsilolevel where code = '" + selectedCode.Replace("'", "''") + "' order by id desc");
-					SqlConnection SQLConnection1 = new SqlConnection();
+					using SqlConnection SQLConnection1 = new SqlConnection();
 					SQLConnection1.ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
 					SQLConnection1.Open();
 					SqlCommand comm = new SqlCommand("select top 1 * from tblsilomonitor where code = @code order by id desc", SQLConnection1);
@@ -345,7 +347,7 @@ namespace Melnora
 						if (density > 0)
 							Weight = (VolumeInt * density) / 1000;
 						else
-							Weight = (VolumeInt * 770) / 1000;
+							Weight = (VolumeInt * 770.0) / 1000;
 						gW = Weight;
 						litSilo.Text += "<tr><td>" + "نام سیلو:" + "</td><td colspan='5' class='color-Blue'>" + reader["name"].ToString() + "</td></tr>";
 						litSilo.Text += "<tr><td>" + "ارتفاع بدنه:" + "</td><td class='color-Blue center'>" + reader["siloHeight"].ToString() + " میلیمتر</td>";
@@ -409,7 +411,7 @@ namespace Melnora
 						if (density > 0)
 							Weight = (VolumeInt * density) / 1000;
 						else
-							Weight = (VolumeInt * 770) / 1000;
+							Weight = (VolumeInt * 770.0) / 1000;
 					
 						if (workW < 50)
 							workW = 0;

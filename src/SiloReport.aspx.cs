@@ -100,7 +100,7 @@ namespace Melnora
                 DropDownList3.Enabled = true ;
                 string CommandStr;
                 CommandStr = "select id,city + ' - ' + name as name from tblProjects where SYSTEM = @system";
-                SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                 conn.Open();
                 DropDownList3.Items.Clear();
                 SqlDataReader rdr1;
@@ -155,7 +155,7 @@ namespace Melnora
                     FilterValue = Session["AccessSystem"].ToString();
                 }
             }
-            SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+            using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
             conn.Open();
             drpSiloSelect.Items.Clear();
             SqlDataReader rdr1;
@@ -181,6 +181,7 @@ namespace Melnora
             C1LineChart1.Visible = false;
 			GridView2.Visible = false;
 			Label1.Visible = false ;
+			Label1.Text = "";
 			LabelState1.Visible = false ;
 			GridView2.DataSource = null ;
 			GridView2.DataBind() ;
@@ -287,7 +288,7 @@ namespace Melnora
         {
             try
             {
-                SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                 conn.Open();
                 SqlCommand cmdQuery = new SqlCommand("select code from tblsilomonitor where area = @area", conn);
                 cmdQuery.Parameters.AddWithValue("@area", myArea);
@@ -353,8 +354,9 @@ namespace Melnora
                 HttpContext.Current.Response.Flush();
                 HttpContext.Current.Response.End();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Label1.Text = "امکان ساخت فایل اکسل وجود ندارد: " + ex.Message;
             }
         }
         //======================================================
@@ -365,7 +367,7 @@ namespace Melnora
 				C1LineChart1.Visible = true ;
 				C1LineChart1.SeriesList.Clear() ;
 			string MyConn = System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
-			SqlConnection MyconnectionSql = new SqlConnection(MyConn);
+			using SqlConnection MyconnectionSql = new SqlConnection(MyConn);
 			SqlCommand MycommandSql = new SqlCommand(sql,MyconnectionSql);
 			MycommandSql.Parameters.AddWithValue("@fromDate", fromDate);
 			MycommandSql.Parameters.AddWithValue("@toDate", toDate);
@@ -423,6 +425,7 @@ namespace Melnora
                     }
                     catch
                     {
+						this.ViewState["dtList"] = null;
 						Label1.Text = "برای اطلاعات درخواست شده گزارشی موجود نیست";
                     }
                 }

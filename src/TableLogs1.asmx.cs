@@ -60,7 +60,7 @@ namespace Melnora
         public static TableLogs GetLogsbyCode(string Code)
         {
             TableLogs tblLogs = null;
-            System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+            using System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
             System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("Select * from tbllogs where code = @code", conn);
             cmd.Parameters.AddWithValue("@Code", Code);
             DataTable dt = new DataTable();
