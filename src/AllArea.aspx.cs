@@ -59,7 +59,7 @@ namespace Melnora
                             GridView1.DataSource = DV;
                             GridView1.DataBind();
                         }
-                        catch { }
+                        catch { lblState.Text = "امکان مشاهده فهرست محل های نصب وجود ندارد"; }
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace Melnora
             try
             {
                 string MySQL = "insert into tblArea(name,project,system,manager) values(@name,@project,@system,@manager)";
-                SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand(MySQL, myConnection);
                 myCommand.Parameters.AddWithValue("@name", txtNewArea.Text);
@@ -108,6 +108,7 @@ namespace Melnora
                 myCommand.ExecuteNonQuery();
                 lblState.Text = "محل نصب جدید به نام " + txtNewArea.Text + " ثبت شد";
                 txtNewArea.Text = txtManager.Text = "";
+                Page_Load(sender, e);
             }
             catch (Exception)
             {

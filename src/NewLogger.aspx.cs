@@ -154,7 +154,7 @@ namespace Melnora
             try
             {
                 string MyStr = "insert into tblLogger(code,model,connection,system,project,area,operator,savedate,tempmin,tempmax,dampmin,dampmax) values(@code,@model,@connection,@system,@project,@area,@operator,@savedate,@tempmin,@tempmax,@dampmin,@dampmax)";
-                System.Data.SqlClient.SqlConnection MyConn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+                using System.Data.SqlClient.SqlConnection MyConn = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                 MyConn.Open();
                 System.Data.SqlClient.SqlCommand MyComm = new System.Data.SqlClient.SqlCommand(MyStr, MyConn);
                 MyComm.Parameters.AddWithValue("@code", txtCode.Text);
