@@ -69,7 +69,7 @@ namespace Melnora
                 txtFromTime.Text =fromtime;
                 string hour = System.DateTime.Now.Hour.ToString();
                 string minute = System.DateTime.Now.Minute.ToString();
-                txtToTime.Text = (hour.Length < 2 ? "0" + hour : hour) + ":" + (minute.Length < 2 ? "0" + minute : minute);
+                totime = txtToTime.Text = (hour.Length < 2 ? "0" + hour : hour) + ":" + (minute.Length < 2 ? "0" + minute : minute);
             }
 
             if (double.Parse(todate) > double.Parse(tempdate))
@@ -80,7 +80,7 @@ namespace Melnora
 
                 string hour = System.DateTime.Now.Hour.ToString();
                 string minute = System.DateTime.Now.Minute.ToString();
-                txtToTime.Text = (hour.Length < 2 ? "0" + hour : hour) + ":" + (minute.Length < 2 ? "0" + minute : minute);
+                totime = txtToTime.Text = (hour.Length < 2 ? "0" + hour : hour) + ":" + (minute.Length < 2 ? "0" + minute : minute);
             }
 
             if (fromdate == todate)
@@ -111,6 +111,7 @@ namespace Melnora
                             catch 
                             {
                                 Label1.Text = "برای اطلاعات درخواست شده گزارشی موجود نیست";
+                                return;
                             }
                         }
                     }
@@ -148,6 +149,7 @@ namespace Melnora
                             catch
                             {
                                 Label1.Text = "برای اطلاعات درخواست شده گزارشی موجود نیست";
+                                return;
                             }
                         }
                     }

@@ -280,7 +280,6 @@ namespace Melnora
             writer.PageEvent = new myPDFpgHandler();
             htmlparser.Parse(sr);
             pdfDoc.Close();
-            Response.Write(pdfDoc);
             Response.Flush();
             Response.End();
         }
@@ -419,6 +418,7 @@ namespace Melnora
             }
             catch (Exception e1)
             {
+                Label1.Text = "امکان ساخت فایل اکسل وجود ندارد: " + e1.Message;
             }
         }
 
