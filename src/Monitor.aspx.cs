@@ -66,7 +66,7 @@ namespace Melnora
                         }
                     }
                 }
-                catch { }
+                catch { Label2.Text = "امکان مشاهده گزارش وجود ندارد"; }
                 finally { myConnection.Close(); }
             }
         }

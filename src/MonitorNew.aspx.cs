@@ -191,7 +191,7 @@ namespace Melnora
                 C1LineChart1.Visible = true;
                 C1LineChart1.SeriesList.Clear();
                 String cnStr = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
-                SqlConnection cn = new SqlConnection(cnStr);
+                using SqlConnection cn = new SqlConnection(cnStr);
                 SqlCommand cmd = new SqlCommand(sql, cn);
                 cmd.CommandTimeout = 1200;
                 SqlDataAdapter da = new SqlDataAdapter(cmd);
@@ -233,6 +233,7 @@ namespace Melnora
                 }
                 catch
                 {
+                    lblFan.Text = "روشن کردن فن انجام نشد";
                 }
             }
         }
@@ -250,6 +251,7 @@ namespace Melnora
                 }
                 catch
                 {
+                    lblFan.Text = "خاموش کردن فن انجام نشد";
                 }
             }
         }
