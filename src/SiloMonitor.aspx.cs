@@ -284,13 +284,13 @@ namespace Melnora
 			}
 			catch
 			{
-				litGraph.Text = "";
 				lblMessage.Text = "اطلاعات این سیلو ثبت نشده است";
 				return "";
 			}
 		}
 		protected void Button1_Click(object sender, EventArgs e)
 		{
+			litGraph.Text = lblMessage.Text = "";
 			string selectedCode = ReturnCode(DropDownList2.SelectedValue);
 			
 				try
